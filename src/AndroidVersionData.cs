@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AndroidVersionData : ScriptableObject
+{
+    public string Version;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AvatarArchetype : ScriptableObject
+{
+    public ClothingPool Clothing;
+    public NamePool Names;
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Splash screen state with no behaviour beyond the base state.
+/// </summary>
+public class LogoSplashState : GameStateBase
+{
+    public LogoSplashState()
+        : base()
+    {
+
+    }
+}

@@ -1,0 +1,30 @@
+using DalnoNor.Framework.Extensions;
+using DalnoNor.Framework.Localization;
+using Slash.Unity.DataBind.Core.Presentation;
+
+/// <summary>
+///   Provides the localized string for a key.
+/// </summary>
+public class StringByIndexProvider : DataProvider {
+	#region Fields
+
+	public string Key;
+	#endregion
+
+	#region Properties
+
+	public override object Value {
+		get {
+			// The lookup receives null for the second argument, unlike LocalizedStringProvider,
+			// which passes its GameObject.
+			return LocalizationManager.Get().GetString(Key, null);
+		}
+	}
+
+	#endregion
+
+	#region Methods
+
+	protected override void UpdateValue() { }
+	#endregion
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Reuses FoundProblemState's behaviour as a separate state.
+/// </summary>
+public class ViewProblemsState : FoundProblemState
+{
+	public ViewProblemsState () : base ()
+	{
+	}
+}
