@@ -1,4 +1,3 @@
-using DalnoNor.Framework.Extensions;
 using UnityEngine;
 
 using Slash.Unity.DataBind.Core.Data;

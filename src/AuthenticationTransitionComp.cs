@@ -1,4 +1,3 @@
-using DalnoNor.Framework.Event;
 using UnityEngine;
 using Slash.Unity.DataBind.Core.Data;
 using UnityEngine.EventSystems;

@@ -164,7 +164,7 @@ public class ControlSelectionDialogCardBase : Slash.Unity.DataBind.Core.Data.Con
 					ShowSelectButton = false;
 					return;
 				}
-				if (control.StackMode == CropControlStackMode.SingleInstance)
+				if (control.StackMode == ControlStackMode.SingleInstance)
 				{
 					ShowSelectButton = false;
 					ShowEditButton = false;

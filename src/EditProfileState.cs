@@ -1,4 +1,3 @@
-using out_of_our_element.Scripts.Foundation;
 using Slash.Unity.DataBind.Core.Data;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using Slash.Unity.DataBind.Core.Data;
-using out_of_our_element.Scripts.Foundation;
-using out_of_our_element.Scripts.DTO;
 
 public class EditProfileStateContext : Context
 {

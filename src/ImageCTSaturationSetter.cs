@@ -6,7 +6,7 @@ using Slash.Unity.DataBind.Core.Presentation;
 using Slash.Unity.DataBind.Foundation.Setters;
 
 [AddComponentMenu("Data Bind/Custom/Setters/[DB] ImageCT Saturation Setter")]
-public class ImageCTSaturationSetter : ComponentSingleSetter<ImageCT, float>
+public class ImageCTSaturationSetter : ComponentSingleSetter<ImageColorTransform, float>
 {
     protected override void OnValueChanged(float newValue)
     {

@@ -1,6 +1,5 @@
 using System;
 
-using DalnoNor.Framework.Extensions;
 using UnityEngine;
 
 using Slash.Unity.DataBind.Core.Presentation;

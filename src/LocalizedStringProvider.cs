@@ -1,4 +1,3 @@
-using DalnoNor.Framework.Extensions;
 using DalnoNor.Framework.Localization;
 using Slash.Unity.DataBind.Core.Presentation;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SimpleJSON;
-using DalnoNor.Framework.Networking;
 using DalnoNor.Framework.Localization;
 using Slash.Unity.DataBind.Core.Data;
 

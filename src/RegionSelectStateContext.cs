@@ -1,6 +1,5 @@
 using UnityEngine;
 using Slash.Unity.DataBind.Core.Data;
-using DalnoNor.Framework.Networking;
 using DalnoNor.Framework.Localization;
 using Slash.Unity.DataBind.Core.Presentation;
 using Slash.Unity.DataBind.Core.Utils;

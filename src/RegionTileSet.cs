@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using DalnoNor.Framework.Math;
-using DalnoNor.Framework.Networking;
 
 /// <summary>
 /// Asset with the prefabs and background gradient colours used to build a region's visuals.

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DalnoNor.Framework.Math;
-using DalnoNor.Framework.Networking;
 
 /// <summary>
 /// Draws all highlighted tiles as one mesh of flat quads; a MeshFilter is required on the same

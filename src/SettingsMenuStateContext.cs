@@ -1,6 +1,5 @@
 using UnityEngine;
 using Slash.Unity.DataBind.Core.Data;
-using DalnoNor.Framework.Networking;
 using Slash.Unity.DataBind.Core.Presentation;
 using Slash.Unity.DataBind.Core.Utils;
 

@@ -16,6 +16,9 @@ public enum SurvivalMethods {
     Drilling,
     BronzeWorking,
     Charcoal,
+    Debris,
+    RougeSprouts,
+    Seed,
 };
 
 public static class SurvivalMethodsExtensions {

@@ -2,9 +2,9 @@ using UnityEngine;
 using System;
 using DalnoNor.Framework.Localization;
 
-public enum WeatherType { None, Layered, Cloudy, Partial, Overcast, };
-public enum WeatherMoisture { None, Dry, Wet };
-public enum WeatherTemp { None, Hot, Cold };
+public enum WeatherType { None, Layered, Cloudy, Partial, Overcast, Any, Wind, };
+public enum WeatherMoisture { None, Dry, Wet, Anywhere };
+public enum WeatherTemp { None, Hot, Cold, Any };
 
 /// <summary>
 /// Settings for one weather state; each of the three enums uses None as its unset value.

@@ -311,6 +311,11 @@ namespace DalnoNor.Framework
 	        return promise;
 	    }
 
+	    public static System.Collections.IEnumerator YieldAll(params SimplePromise[] promises)
+	    {
+	        return YieldAll((IEnumerable<SimplePromise>)promises);
+	    }
+
 	    public static System.Collections.IEnumerator YieldAll(IEnumerable<SimplePromise> promises)
 	    {
 	        foreach (SimplePromise promise in promises)

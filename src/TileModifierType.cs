@@ -1,0 +1,5 @@
+public enum TileModifierType
+{
+	None,
+	SeveritySpread
+}
