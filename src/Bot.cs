@@ -213,7 +213,7 @@ public class Bot : MonoBehaviour
 		{
 			e = e.InnerException;
 		}
-		return e.GetType().Name + ": " + e.Message;
+		return e.GetType() == typeof(Exception) ? e.Message : e.GetType().Name + ": " + e.Message;
 	}
 
 	private static string Format(object value)

@@ -87,13 +87,13 @@ public static class GameServer
 			return;
 		}
 		case "POST /auth/google": {
-			// The game-services stand-in's id token is "token:<userId>"; that user's account is made on first use.
+			// The game-services stand-in's id token is "idtoken-<userId>"; that user's account is made on first use.
 			string code = Get(Form(body), "code");
-			if (!code.StartsWith("token:") || code.Length == "token:".Length) {
+			if (!code.StartsWith("idtoken-") || code.Length == "idtoken-".Length) {
 				Reply(context, 401, false, "Invalid token", null);
 				return;
 			}
-			string key = "google:" + code.Substring("token:".Length);
+			string key = "google:" + code.Substring("idtoken-".Length);
 			Account found;
 			if (!accounts.TryGetValue(key, out found)) {
 				found = new Account();

@@ -1,22 +1,15 @@
-// Stand-in for UnityEngine's Material and Shader (the Unity engine is not here): plain C#, headless.
+// Stand-in for UnityEngine's Material (the Unity engine is not here): plain C#, headless.
 // A material holds named floats, colours and textures.
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public class Shader : Object {
-		public static Shader Find(string name) { return new Shader { name = name }; }
-	}
-
 	public class Material : Object {
-		public Shader shader;
 		[SerializeField] Dictionary<string, float> floats = new Dictionary<string, float>();
 		[SerializeField] Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		[SerializeField] Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
-		public Material(Shader shader) { this.shader = shader; name = ""; }
 		public Material(Material source) {
 			name = source.name;
-			shader = source.shader;
 			floats = new Dictionary<string, float>(source.floats);
 			colors = new Dictionary<string, Color>(source.colors);
 			textures = new Dictionary<string, Texture>(source.textures);
@@ -28,8 +21,6 @@ namespace UnityEngine {
 
 		public void SetFloat(string name, float value) { floats[name] = value; }
 		public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
-		public void SetInt(string name, int value) { SetFloat(name, value); }
-		public int GetInt(string name) { return (int)GetFloat(name); }
 		public void SetColor(string name, Color value) { colors[name] = value; }
 		public Color GetColor(string name) { return colors.TryGetValue(name, out Color c) ? c : new Color(0, 0, 0, 0); }
 		public void SetTexture(string name, Texture value) { textures[name] = value; }

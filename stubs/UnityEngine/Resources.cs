@@ -7,7 +7,6 @@ using System.IO;
 namespace UnityEngine {
 	public static class Resources {
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-		static readonly Dictionary<string, AudioClip> clips = new Dictionary<string, AudioClip>();
 
 		internal static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
@@ -15,13 +14,9 @@ namespace UnityEngine {
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type type) {
 			Object asset = Match(LoadAsset(path), type);
-			if (asset == null && type == typeof(AudioClip)) {
-				string key = Normalize(path);
-				if (!clips.TryGetValue(key, out AudioClip clip)) {
-					clip = (AudioClip)AssetReader.Placeholder(typeof(AudioClip), key);
-					clips[key] = clip;
-				}
-				return clip;
+			// Art (clips, materials, sprites, textures) has no file: a blank placeholder named by its path.
+			if (asset == null && (type == typeof(AudioClip) || type == typeof(Material) || typeof(Texture).IsAssignableFrom(type) || type == typeof(Sprite))) {
+				return AssetReader.Placeholder(type, Normalize(path));
 			}
 			return asset;
 		}
@@ -74,7 +69,6 @@ namespace UnityEngine {
 
 		internal static void ClearCache() {
 			cache.Clear();
-			clips.Clear();
 			AssetReader.ClearPlaceholders();
 		}
 	}
