@@ -354,8 +354,7 @@ public class GameManager : MonoBehaviour
 	{
 		foreach (LevelInfoContext level in Levels)
 		{
-			// Levels stay locked even though all their regions are opened.
-			level.IsLocked = true;
+			level.IsLocked = false;
 			foreach (RegionInfoContext region in level.Regions)
 			{
 				region.IsLocked = false;

@@ -213,7 +213,7 @@ public class WorldsManager : Context
         cam.TweenTo(world.CenterPos + TweenToWorldCenterOffset, 110, 0.5f);
 
         // Runs on CoroutineHelper because this class has no StartCoroutine of its own.
-        CoroutineHelper.Instance.StartCoroutine(WaitForTweenEnd());
+        waitForTweenEndCoroutine = CoroutineHelper.Instance.StartCoroutine(WaitForTweenEnd());
     }
 
     /// <summary>
@@ -287,6 +287,12 @@ public class WorldsManager : Context
     {
         // Cleared before the deferred destroys, so each world's OnDestroy removal finds nothing.
         Farms.Clear();
+
+        // A switch still under way ends with the worlds, so the next region's first switch runs.
+        if (waitForTweenEndCoroutine != null)
+            CoroutineHelper.Instance.StopCoroutine(waitForTweenEndCoroutine);
+        IsTransitioning = false;
+        CurrentWorld = TargetWorld = null;
 
         for (int i = 0; i < Worlds.Count; i++)
         {
