@@ -40,6 +40,11 @@ public class CookieJar
 		}
 	}
 
+	public void Clear ()
+	{
+		cookies.Clear ();
+	}
+
 	public string CookieString {
 		get {
 			string output = string.Empty;

@@ -60,11 +60,11 @@ public class EditProfileStateContext : Context
     public void Save(string redirectState)
     { 
         DBUserProfile profile = new DBUserProfile();
-        profile.Email = this.Email;
-        profile.Name = this.Name;
-        profile.Company = this.Company;
-        profile.Gender = this.Gender;
-        profile.Location = this.Location;
+        profile.Email = this.Email ?? string.Empty;
+        profile.Name = this.Name ?? string.Empty;
+        profile.Company = this.Company ?? string.Empty;
+        profile.Gender = this.Gender ?? string.Empty;
+        profile.Location = this.Location ?? string.Empty;
 
         IsSaving = true;
 	    

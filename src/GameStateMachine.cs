@@ -56,6 +56,7 @@ public class GameStateMachine : Context
 
 	LoginState loginState;
 	RegisterState registerState;
+	ForgotPasswordState forgotPasswordState;
 	EditProfileState editProfileState;
 
 	MainMenuState mainMenuState;
@@ -107,6 +108,7 @@ public class GameStateMachine : Context
 		titleState = fsmProperty.Value.RegisterState<TitleState>();
 		loginState = fsmProperty.Value.RegisterState<LoginState>();
 		registerState = fsmProperty.Value.RegisterState<RegisterState>();
+		forgotPasswordState = fsmProperty.Value.RegisterState<ForgotPasswordState>();
 		editProfileState = fsmProperty.Value.RegisterState<EditProfileState>();
 		applyAdviceState = fsmProperty.Value.RegisterState<ApplyAdviceState>();
 		pauseMenuState = fsmProperty.Value.RegisterState<PauseMenuState>();

@@ -143,10 +143,6 @@ public class LoginStateContext : Context
             this.Status = "Success";
             CoroutineHelper.Instance.StartCoroutine(this.OnLoginSuccess(AuthenticationMethod.Standard, callbackState));
         })
-        .Then(obj => {
-            // Save any pending local sessions
-            return GameManager.Instance.SaveLevelSession();
-        })
         .Catch(ex => {
             this.OnLoginFailed(AuthenticationMethod.Standard, ex.Message);
         }).Done();
@@ -186,6 +182,7 @@ public class LoginStateContext : Context
 
         ServerAPI.Instance.UserUniqueID = null;
         ServerAPI.Instance.IsOnline = false;
+        ServerAPI.Instance.CookieJar.Clear();
 
         this.IsGoogleMethod = false;
         this.IsStandardMethod = false;
@@ -305,6 +302,7 @@ public class LoginStateContext : Context
     private void OnLoginFailed(AuthenticationMethod method, string error, bool wasSilent = false)
     {
         this.IsLoading = false;
+        GameStateMachine.Instance.Player.IsOfflineMode = true;
 
         // Silent attempts clear the status so no error shows when the user did not ask to sign in.
         if(wasSilent)

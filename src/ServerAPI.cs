@@ -53,8 +53,8 @@ public class ServerAPI
     public static string Route(string path)
     {
         // No separator is added, so the path must start with "/", e.g. Route("/checkauth") gives
-        // SERVER_URL + "/checkauth".
-        return SERVER_URL + path;
+        // SERVER_URL + "/checkauth"; the environment variable GAME_SERVER_URL names another server.
+        return (System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? SERVER_URL) + path;
     }
 
     ///////////////////////////////////////////////////////////////////////

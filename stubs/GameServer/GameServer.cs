@@ -10,6 +10,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
+using System.Threading;
 
 public static class GameServer
 {
@@ -28,11 +29,33 @@ public static class GameServer
 
 	public static void Main(string[] args)
 	{
-		int port = args.Length > 0 ? int.Parse(args[0]) : 5080;
+		Serve(Listen(args.Length > 0 ? int.Parse(args[0]) : 5080));
+	}
+
+	/// <summary>Serves on a background thread of this process (the tests' way).</summary>
+	public static void Start(int port)
+	{
+		HttpListener listener = Listen(port);
+		new Thread(() => Serve(listener)) { IsBackground = true }.Start();
+	}
+
+	/// <summary>The level sessions stored for an account (the tests read them).</summary>
+	public static int LevelSessionCount(string email)
+	{
+		return accounts[email].LevelSessions.Count;
+	}
+
+	static HttpListener Listen(int port)
+	{
 		HttpListener listener = new HttpListener();
 		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		listener.Start();
 		Console.WriteLine("listening on http://127.0.0.1:" + port);
+		return listener;
+	}
+
+	static void Serve(HttpListener listener)
+	{
 		while (true) {
 			HttpListenerContext context = listener.GetContext();
 			try {
