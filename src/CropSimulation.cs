@@ -758,7 +758,7 @@ public class CropSimulation : MonoBehaviour
                 for (int j = 0; j < tiles.Count; j++)
                 {
                     CropTile tile = tiles[j];
-                    tile.TickSpread();
+                    tile.TickSpread(issue);
                 }
             }
 
