@@ -1219,6 +1219,7 @@ public class CropGrid : Context
         this.Money -= tileInfo.Cost * (this.Width * this.Height);
         FillGrid(tileInfo, CropTileType.Crop);
         UpdateYield();
+        AddNotification(new Notification_CropPlanted(tileInfo));
     }
 
     public void DirtyAll()

@@ -479,6 +479,7 @@ public class CropSimulation : MonoBehaviour
         }
 
         crop.UpdateTurnCost();
+        crop.AddNotification(new Notification_AppliedAdvice());
 
         if (controlsToApply.Count > 0)
         {
@@ -523,6 +524,7 @@ public class CropSimulation : MonoBehaviour
                 {
                     if (weatherState.Type == WeatherType.Wind)
                     {
+                        crop.AddNotification(new Notification_WindOnControl(control.Info));
                         if (Random.value < control.Info.ChanceToImpactWhenWindy)
                         {
                             control.ApplyBonusEnvironmentDamage(0.5f);
@@ -537,6 +539,7 @@ public class CropSimulation : MonoBehaviour
 
                     if (weatherState.Moisture == WeatherMoisture.Wet)
                     {
+                        crop.AddNotification(new Notification_RainOnControl(control.Info));
                         if (Random.value < control.Info.ChanceToWashOffWhenWet)
                         {
                             // If several wet modifiers match, the control can be removed again
@@ -918,6 +921,7 @@ public class CropSimulation : MonoBehaviour
                 }
 
                 crop.SpendMoney(crop.CropTypeInfo.MonitorCostPerTile);
+                crop.AddNotification(new Notification_Monitor(1, crop.CropTypeInfo.MonitorCostPerTile));
 
                 IEnumerator it = tiles[k].Value.Monitor();
                 while (it.MoveNext())

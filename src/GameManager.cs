@@ -125,7 +125,8 @@ public class GameManager : MonoBehaviour
 		// Set up the current game session.
 		CurrentLevelSession = new DBLevelSession() { LevelId = region.RegionInfo.Id };
 
-		// Start the tutorial for this region if it has one.
+		// Start the tutorial for this region if it has one; a previous region's tutorial ends here.
+		GameStateMachine.Instance.Tutorial.QuitTutorial();
 		if (region.RegionInfo.Tutorial != null) {
 			GameStateMachine.Instance.Tutorial.StartTutorial(region.RegionInfo.Tutorial);
 		}

@@ -26,7 +26,7 @@ public class MainGameState : GameStateBase
             string growthStageString = DalnoNor.Framework.Localization.LocalizationManager.Get().GetString("GROWTH_STAGE_" + WorldsManager.Instance.CurrentWorld.Crop.GrowthStage);
             string message = DalnoNor.Framework.Localization.LocalizationManager.Get().GetFormatted("EVENT_ENTER_FARM_STAGE", growthStageString);
 
-            NotificationEvent_Generic enterEvent = new NotificationEvent_Generic(message);
+            NotificationEvent_Generic enterEvent = new NotificationEvent_Generic(message, false);
             WorldsManager.Instance.CurrentWorld.Crop.AddEventNotification(enterEvent);
 
             GameManager.Instance.OnEnteredFarm();

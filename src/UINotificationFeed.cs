@@ -30,6 +30,7 @@ public class UINotificationFeed : GameObjectItemsSetter<LayoutGroup>
     /// </summary>
     protected override void OnValueChanged(object newValue)
     {
+        this.Collection = null;
         this.ClearItems();
 
         if (newValue == null)
@@ -45,8 +46,8 @@ public class UINotificationFeed : GameObjectItemsSetter<LayoutGroup>
 
     protected override void ClearItems()
     {
-        // Removing from the collection here may raise removal callbacks, but items are only
-        // cleared after the loop, so the loop indices stay valid.
+        // The collection is no longer listened to here (or already empty), so these removals raise
+        // no RemoveItem and each item is released once.
         for (int index = 0; index < this.items.Count; index++)
         {
             Item item = this.items[index];
@@ -161,7 +162,7 @@ public class UINotificationFeed : GameObjectItemsSetter<LayoutGroup>
         // notifications appear.
         if (Time.time - this.lastPumpTime > this.notificationPumpInterval)
         {
-            GameStateMachine.Instance.CurrentCrop.PumpNotificationQueue();
+            GameStateMachine.Instance.CurrentCrop?.PumpNotificationQueue();
             this.lastPumpTime = Time.time;
         }
     }

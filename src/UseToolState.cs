@@ -462,7 +462,7 @@ public class UseToolStateContext : Context
 			state.StateMachine.TransitionTo ("MainGameState");
 
 		} else {
-			Debug.Log ("NOT ENOUGH MONEY");
+			crop.AddNotification (new Notification_NotEnoughMoney ());
 		}
 	}
 
