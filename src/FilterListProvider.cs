@@ -133,6 +133,7 @@ public class FilterListProvider : DataProvider
 
   protected override void UpdateValue()
   {
+    this.Collection = this.collectionBinding.GetValue<Collection>();
     this.OnValueChanged(this.Value);
   }
   #endregion

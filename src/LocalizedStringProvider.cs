@@ -9,6 +9,7 @@ public class LocalizedStringProvider : DataProvider {
     #region Fields
 
     public string Key;
+    LocalizationManager manager;
     #endregion
 
     #region Properties
@@ -25,6 +26,8 @@ public class LocalizedStringProvider : DataProvider {
 
     #region Methods
 
-    protected override void UpdateValue () { }
+    protected override void OnEnable () { base.OnEnable (); (manager = LocalizationManager.Get ()).LanguageChanged += UpdateValue; }
+    protected override void OnDisable () { base.OnDisable (); manager.LanguageChanged -= UpdateValue; }
+    protected override void UpdateValue () { OnValueChanged (Value); }
     #endregion
 }

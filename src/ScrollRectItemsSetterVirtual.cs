@@ -132,7 +132,7 @@ public class ScrollRectItemsSetterVirtual : GameObjectItemsSetter<ScrollRect>
         }
 
         this.items.Remove(item);
-        ReleaseObject( item.GameObject );
+        RecalculateContainerSize();
     }
 
     /// <summary>
@@ -153,7 +153,7 @@ public class ScrollRectItemsSetterVirtual : GameObjectItemsSetter<ScrollRect>
 
         if( newIndex < oldIndex )
         {
-            for (int i = newIndex; i < oldIndex; i++)
+            for (int i = oldIndex - 1; i >= newIndex; i--)
             {
                 // Scrolling back: the last card moves to the front and takes the lower index i.
                 var lastTrans = itemOrder[itemOrder.Count - 1];

@@ -8,6 +8,7 @@ public class StringByIndexProvider : DataProvider {
 	#region Fields
 
 	public string Key;
+	LocalizationManager manager;
 	#endregion
 
 	#region Properties
@@ -24,6 +25,8 @@ public class StringByIndexProvider : DataProvider {
 
 	#region Methods
 
-	protected override void UpdateValue() { }
+	protected override void OnEnable() { base.OnEnable(); (manager = LocalizationManager.Get()).LanguageChanged += UpdateValue; }
+	protected override void OnDisable() { base.OnDisable(); manager.LanguageChanged -= UpdateValue; }
+	protected override void UpdateValue() { OnValueChanged(Value); }
 	#endregion
 }

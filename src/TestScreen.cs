@@ -24,7 +24,7 @@ public class TestScreen : GameScreen
     /// </summary>
     public override IEnumerator InternalOpen(ScreenManager sm)
     {
-        base.InternalOpen(sm);
+        base.InternalOpen(sm).MoveNext();
         return TweenAlpha(0f, 1f, TweenFadeTime, delegate
         {
         });

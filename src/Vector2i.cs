@@ -64,12 +64,12 @@ public struct Vector2i
 
 	public static bool operator == (Vector2 first, Vector2i second)
 	{
-		return Equals (first, second);
+		return first.x == second.x && first.y == second.y;
 	}
 
 	public static bool operator != (Vector2 first, Vector2i second)
 	{
-		return !Equals (first, second);
+		return !(first == second);
 	}
 		
 	public Vector3 ToVec3_XZ (float yPos = 0f)

@@ -122,9 +122,9 @@ namespace DalnoNor.Framework.Localization
 
             Debug.LogError(string.Format("Current language does not have localization for key '{0}'", key), context);
 
-            if (languageLookup["en"].ContainsKey(key))
+            if (languageLookup.Contains("en", key))
             {
-                return languageLookup["en"][key];
+                return ParseText(languageLookup["en"][key]);
             }
 
             return "[Undefined]";

@@ -161,6 +161,7 @@ namespace DalnoNor.Framework.SimpleTweens
         /// null, and UpdateObject then throws on them.
         /// </summary>
         AnimationCacheData[] animationObjectBinding;
+        Dictionary<RectTransform, AnimationCacheData> startValues = new Dictionary<RectTransform, AnimationCacheData>();
         
         void UpdateObjectCache()
         {
@@ -186,7 +187,8 @@ namespace DalnoNor.Framework.SimpleTweens
                     continue;
                 }
 
-                animationObjectBinding[i] = new AnimationCacheData { Valid = true, Target = rt, StartPosition = rt.anchoredPosition, StartScale = rt.localScale, StartRotation = rt.localEulerAngles.z, StartAlpha= GetAlpha(rt)};
+                if (relativeToPlay || !startValues.TryGetValue(rt, out animationObjectBinding[i]))
+                    animationObjectBinding[i] = startValues[rt] = new AnimationCacheData { Valid = true, Target = rt, StartPosition = rt.anchoredPosition, StartScale = rt.localScale, StartRotation = rt.localEulerAngles.z, StartAlpha= GetAlpha(rt)};
             }
         }
         
@@ -210,8 +212,9 @@ namespace DalnoNor.Framework.SimpleTweens
             }
             else
             {
-                // The reused cache matches a new collection only when it has the same number of
-                // animations in the same order as the cached one.
+                // Each collection finds its own targets; a target keeps the start values first
+                // captured for it.
+                UpdateObjectCache();
                 UpdateObjectAlphaCache();
             }
 
