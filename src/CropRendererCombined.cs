@@ -34,7 +34,7 @@ public class CropRendererCombined : MonoBehaviour {
             filter.mesh = new Mesh();
             filter.mesh.MarkDynamic();
             MeshRenderer renderer = row.AddComponent<MeshRenderer>();
-            renderer.sharedMaterial = cropMaterial.MaterialToUse;
+            renderer.sharedMaterial = GetComponent<MeshRenderer>().sharedMaterial;
             cropRows.Add(row);
         }
 		

@@ -22,6 +22,7 @@ public class LevelSelectState : GameStateBase
 
     public override IEnumerator OnEnter(string prevState)
     {
+        GameManager.Instance.BackgroundFarm.TweenIn();
         GameSoundsData.Instance.MenusMusic.PlayAsMusic();
 
         WorldsManager.Instance.DestroyAllWords();

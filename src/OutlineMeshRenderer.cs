@@ -187,7 +187,7 @@ public class OutlineMeshRenderer : MonoBehaviour
 	void AddQuad(Vector2i tilePos, Direction2D dir, bool top=false)
 	{
 		Vector3 pos = tilePos.ToVec3_XZ(0);
-		Vector3 up = Vector2i.Dirs4 [(int)dir].ToVec3_XZ (0);
+		Vector3 up = top ? Vector3.up : Vector2i.Dirs4 [(int)dir].ToVec3_XZ (0);
 
 		if (top) {
 			// Tile centres sit on integer coordinates, so the corner is offset by half a tile.

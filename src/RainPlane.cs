@@ -33,7 +33,7 @@ public class RainPlane : MonoBehaviour
 
     void GenerateMesh()
     {
-        var meshFilter = gameObject.AddComponent<MeshFilter>();
+        var meshFilter = gameObject.GetComponent<MeshFilter>();
 
         var meshRenderer = gameObject.GetComponent<MeshRenderer>();
         meshRenderer.material = materialClone;

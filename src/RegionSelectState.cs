@@ -25,6 +25,7 @@ public class RegionSelectState : GameStateBase
 	/// </summary>
 	public override IEnumerator OnEnter(string prevState)
 	{
+		GameManager.Instance.BackgroundFarm.TweenIn();
 		GameSoundsData.Instance.MenusMusic.PlayAsMusic();
 
 		// Clear all words

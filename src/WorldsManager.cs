@@ -265,6 +265,10 @@ public class WorldsManager : Context
 
     public void SpawnWorld(int index, RegionInfo regionInfo, FarmInfoConfig farmInfo)
     {
+        // A farmer without an outfit gets one generated from the region's clothing.
+        if (farmInfo.Farmer.Outfit == null)
+            farmInfo.Farmer.Outfit = CharGen.Generate(farmInfo.Farmer.Gender, new List<ClothingPool> { regionInfo.AvatarArchetype.Clothing });
+
         GameObject go = GameObject.Instantiate(worldPrefab);
 
         WorldMap world = go.GetComponent<WorldMap>();
