@@ -26,8 +26,8 @@ public class ApplyAdviceStateContext : Context
         // The button is hidden before the transition starts.
         ShowContinue = false;
 
-        // Growth stages below 6 continue with the next farm; stage 6 or later goes to
-        // post-harvest.
+        // Growth stages below 6 continue with the next farm; stage 6 or later harvests the crop,
+        // which goes on to post-harvest.
         if (WorldsManager.Instance.CurrentWorld.Simulation.GrowthStage < 6)
         {
             // Automatically transition to the next farm in this region that isn't completed
@@ -36,7 +36,7 @@ public class ApplyAdviceStateContext : Context
         }
         else
         {
-            GameStateMachine.Instance.TransitionTo("PostHarvestState");
+            WorldsManager.Instance.CurrentCrop.HarvestCrop();
         }
     }
 }

@@ -1352,15 +1352,13 @@ public class CropGrid : Context
         }
         else
         {
-            // Each control with a HarvestReduction adds to the accumulator and shows its own
-            // dialog; the loop waits for each dialog to close before moving on, so dialogs appear
-            // one at a time.
+            // Each control with a HarvestReduction shows its own dialog (the reduction was added
+            // to the accumulator when the control was applied); the loop waits for each dialog to
+            // close before moving on, so dialogs appear one at a time.
             for (int i = 0; i < Controls.Count; i++)
             {
                 if (Controls[i].Info.HarvestReduction > 0)
                 {
-                    HarvestReductionAccum += Controls[i].Info.HarvestReduction;
-
                     string percentText = ((int) (Controls[i].Info.HarvestReduction * StartingMoney)).ToString();
 
                     GameStateMachine.Instance.GenericDialogState.Clear().SetContent(

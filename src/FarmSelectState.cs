@@ -30,12 +30,13 @@ public class FarmSelectState : GameStateBase
 		}
 
         // A failed region shows its dialog and returns, skipping the turn check and camera tween;
-        // the flag is reset so the next entry runs normally.
+        // the flag and the pending world are reset so the next entry runs normally.
         if (this.bindingContext.HasFailed)
         {
             GameStateMachine.Instance.RegionFailedDialog.Region = GameStateMachine.Instance.CurrentRegion;
             GameStateMachine.Instance.RegionFailedDialog.Show();
             this.bindingContext.HasFailed = false;
+            this.bindingContext.NextWorld = null;
             yield break;
         }
 

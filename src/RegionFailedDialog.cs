@@ -31,7 +31,7 @@ public class RegionFailedDialog : Context
     {
         IsOpen = true;
         IsSaving = true;
-        GameManager.Instance.SaveLevelSession().Then((obj) => { IsSaving = false; });
+        GameManager.Instance.SaveLevelSession().Then((obj) => { IsSaving = false; }, (ex) => { IsSaving = false; });
     }
 
     public void Close()

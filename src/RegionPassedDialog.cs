@@ -66,6 +66,9 @@ public class RegionPassedDialog:Context
 			.Then((obj) =>
 			{
 				IsSaving = false;
+			}, (ex) =>
+			{
+				IsSaving = false;
 			});
 		}
 	}
