@@ -302,16 +302,18 @@ public class HarvestTests : IDisposable
 	[Fact]
 	public void WinningTheLevelsLastRegionShowsTheLevelCompleteDialog()
 	{
-		StartRegion(1, 1);
+		StartRegion(0, 1);
 		G.RegionSelectState.Regions[0].IsComplete = true;
+		WorldsManager.Instance.Farms.Single(f => f != Crop).IsComplete = true;
 		EndStages(5);
 		Harvest();
 		MeetTargets();
 		G.PostHarvestState.Continue();
 		TestScene.WaitFor("LevelSelectState");
 		Assert.True(G.LevelCompleteDialog.IsOpen);
-		Assert.Same(GameManager.Instance.Levels[1], G.LevelCompleteDialog.Level);
-		Assert.True(GameManager.Instance.Levels[1].IsComplete);
+		Assert.Same(GameManager.Instance.Levels[0], G.LevelCompleteDialog.Level);
+		Assert.True(G.LevelCompleteDialog.IsUnlocked);
+		Assert.False(GameManager.Instance.Levels[1].IsLocked);
 	}
 
 	[Fact]
