@@ -51,6 +51,8 @@ namespace UnityEngine {
 					if (req != null && go.GetComponent(req) == null) AddComponent(go, req, messages);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObjectRef = go;
+			// Unity's serializer leaves no serialized array, list or plain class null on a new component.
+			Serialized.FillNulls(c, 0);
 			go.components.Add(c);
 			if (c is Behaviour b) StandIn.Frames.Register(b);
 			if (messages && go.activeInHierarchy) Activate(c);
