@@ -34,6 +34,7 @@ public class AdviceSummaryStateContext : Slash.Unity.DataBind.Core.Data.Context
 
     public void Cancel()
     {
+        GameStateMachine.Instance.TransitionTo("MainGameState");
     }
 
     public void Apply()
@@ -71,7 +72,6 @@ public class AdviceSummaryStateContext : Slash.Unity.DataBind.Core.Data.Context
             if (c.Info.IsRedList)
             {
                 hasRedListControl = true;
-                break;
             }
         }
 

@@ -206,12 +206,16 @@ public class ControlInstance : Slash.Unity.DataBind.Core.Data.Context
 	}
 
 	/// <summary>
-	/// Only Radius mode spawns pooled objects, so only those are returned to the pool here.
+	/// Only Radius mode spawns pooled objects, so only those are returned to the pool here, and
+	/// their origin tiles are freed for new placements.
 	/// </summary>
 	public void OnDestroy()
 	{
 		if (Info.SelectionMode == CropControlSelectionMode.Radius)
 		{
+			foreach (var origin in RadiusOrigins)
+				if (TileObjects.Contains(Crop.GridTiles[origin.x, origin.y].TileControlObject))
+					Crop.GridTiles[origin.x, origin.y].TileControlObject = null;
 			foreach (var obj in TileObjects)
 			{
 				var instance = obj.GetComponent<GameObjectPooledInstance>();
@@ -283,6 +287,7 @@ public class ControlInstance : Slash.Unity.DataBind.Core.Data.Context
 		{
 			ApplyCost();
 			RefillTurns();
+			NeedsRefill = false;
 			yield break;
 		}
 

@@ -236,6 +236,10 @@ public class ControlSelectionDialogStateContext : Context {
 						false)
 					.AddCancelButton(null, GameStateMachine.Instance.Tutorial.IsActive)
 					.Show();
+			} else {
+				AddInstantControl(card.Control);
+				GameStateMachine.Instance.TransitionTo("MainGameState");
+				break;
 			}
 
 			// Leaves before the shared hint and close steps below, which the rotate callback

@@ -152,7 +152,11 @@ public class CropSimulation : MonoBehaviour
             issue = region.PickRandomIssue(crop.CropTypeInfo, crop.GrowthStage, crop.GetCropIssueInfos());
         }
 
-        crop.AddIssue(new CropIssueInstance(crop, issue));
+        // No issue left to pick (all present or none can spawn at this stage) adds none.
+        if (issue != null)
+        {
+            crop.AddIssue(new CropIssueInstance(crop, issue));
+        }
     }
 
     public static void InfectRandomTiles(CropGrid crop)
@@ -563,6 +567,12 @@ public class CropSimulation : MonoBehaviour
                     yield return new WaitForSeconds(1);
                 }
             }
+
+            // A control washed off has left the list, so the next one now sits at i.
+            if (!crop.Controls.Contains(control))
+            {
+                i--;
+            }
         }
 
         for (int i = 0; i < crop.CropIssues.Count; i++)
@@ -758,7 +768,7 @@ public class CropSimulation : MonoBehaviour
                 for (int j = 0; j < tiles.Count; j++)
                 {
                     CropTile tile = tiles[j];
-                    tile.TickSpread();
+                    tile.TickSpread(issue);
                 }
             }
 

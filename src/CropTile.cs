@@ -183,42 +183,33 @@ public class CropTile
 	}
 
 	/// <summary>
-	/// Each issue on the tile tries to reach its speed of spread (plus the weather bonus) random
-	/// neighbours. Controls here that work against it hold back each try with their spread
-	/// reduction as the chance.
+	/// The issue tries to reach its speed of spread (plus the weather bonus) random neighbours.
+	/// Controls here that work against it hold back each try with their spread reduction as the
+	/// chance.
 	/// </summary>
-	public void TickSpread()
+	public void TickSpread(CropIssueInstance issue)
 	{
 		WeatherData weather = crop.ActiveWeather;
 
-		// Copied: TryAddIssue on a neighbour never touches this list, but a spread must not pick up
-		// issues added during it.
-		List<CropTileIssueInstance> current = new List<CropTileIssueInstance>(issues);
-
-		for (int i = 0; i < current.Count; i++)
+		int tries = issue.Info.GetSpeedOfSpread(crop.GrowthStage);
+		if (weather != null)
 		{
-			CropIssueInstance issue = current[i].Issue;
+			tries += issue.Info.GetWeatherBonusSpread(weather);
+		}
 
-			int tries = issue.Info.GetSpeedOfSpread(crop.GrowthStage);
-			if (weather != null)
+		float reduction = GetSpreadReduction(issue);
+
+		for (int n = 0; n < tries; n++)
+		{
+			if (Random.value < reduction)
 			{
-				tries += issue.Info.GetWeatherBonusSpread(weather);
+				continue;
 			}
 
-			float reduction = GetSpreadReduction(issue);
-
-			for (int n = 0; n < tries; n++)
+			Vector2i next = position + Vector2i.Dirs4[Random.Range(0, Vector2i.Dirs4.Length)];
+			if (crop.IsInGrid(next))
 			{
-				if (Random.value < reduction)
-				{
-					continue;
-				}
-
-				Vector2i next = position + Vector2i.Dirs4[Random.Range(0, Vector2i.Dirs4.Length)];
-				if (crop.IsInGrid(next))
-				{
-					crop.GridTiles[next.x, next.y].TryAddIssue(issue);
-				}
+				crop.GridTiles[next.x, next.y].TryAddIssue(issue);
 			}
 		}
 	}
@@ -260,16 +251,17 @@ public class CropTile
 		crop.TileUpdated(position);
 
 		// A problem seen for the first time while monitoring opens its card; one found while the
-		// cards are already open (the monitoring sweep goes on) joins them.
+		// cards are already open or opening (the monitoring sweep goes on) joins them.
 		if (newProblems.Count > 0)
 		{
 			string state = GameStateMachine.Instance.StateName;
-			if (state == "MonitorState")
+			bool opening = state == "MonitorState" && GameStateMachine.Instance.Fsm.IsTransitioning;
+			if (state == "MonitorState" && !opening)
 			{
 				GameStateMachine.Instance.FoundProblemState.SetProblems(newProblems);
 				GameStateMachine.Instance.TransitionTo("FoundProblemState");
 			}
-			else if (state == "FoundProblemState")
+			else if (state == "FoundProblemState" || opening)
 			{
 				for (int i = 0; i < newProblems.Count; i++)
 				{

@@ -46,7 +46,7 @@ public class FoundProblemStateContext : Context
         var l = new System.Collections.Generic.List<IssueInfo>();
         l.Add(info.Info);
 
-        SetProblems(l);
+        GameStateMachine.Instance.ViewProblemsState.SetProblems(l);
         GameStateMachine.Instance.TransitionTo("ViewProblemsState");
     }
 
@@ -57,7 +57,7 @@ public class FoundProblemStateContext : Context
         var l = new System.Collections.Generic.List<IssueInfo>();
         l.Add(issue.Info);
 
-        SetProblems(l);
+        GameStateMachine.Instance.ViewProblemsState.SetProblems(l);
         GameStateMachine.Instance.TransitionTo("ViewProblemsState");
     }
 

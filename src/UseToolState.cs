@@ -205,6 +205,8 @@ public class UseToolStateContext : Context
 				// Non-radius modes show the whole field; a radius control only needs its
 				// highlighted area.
 				ShowFullField = selectedControlProperty.Value.SelectionMode != CropControlSelectionMode.Radius; //radius does not require a full field view since it is just a highlighted area
+				// The cost and the apply button follow the new tool, not the previous one.
+				OnSelectionUpdated ();
 			} else {
 				ControlName = string.Empty;
 				CategoryIcon = null;
@@ -462,7 +464,7 @@ public class UseToolStateContext : Context
 			state.StateMachine.TransitionTo ("MainGameState");
 
 		} else {
-			Debug.Log ("NOT ENOUGH MONEY");
+			crop.AddNotification (new Notification_NotEnoughMoney ());
 		}
 	}
 
