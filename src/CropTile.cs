@@ -251,16 +251,17 @@ public class CropTile
 		crop.TileUpdated(position);
 
 		// A problem seen for the first time while monitoring opens its card; one found while the
-		// cards are already open (the monitoring sweep goes on) joins them.
+		// cards are already open or opening (the monitoring sweep goes on) joins them.
 		if (newProblems.Count > 0)
 		{
 			string state = GameStateMachine.Instance.StateName;
-			if (state == "MonitorState")
+			bool opening = state == "MonitorState" && GameStateMachine.Instance.Fsm.IsTransitioning;
+			if (state == "MonitorState" && !opening)
 			{
 				GameStateMachine.Instance.FoundProblemState.SetProblems(newProblems);
 				GameStateMachine.Instance.TransitionTo("FoundProblemState");
 			}
-			else if (state == "FoundProblemState")
+			else if (state == "FoundProblemState" || opening)
 			{
 				for (int i = 0; i < newProblems.Count; i++)
 				{
