@@ -311,29 +311,19 @@ public class CropTile
 
 	private float GetDamageReduction(CropIssueInstance issue)
 	{
-		WeatherData weather = crop.ActiveWeather;
-		float best = 0f;
-
-		for (int i = 0; i < controls.Count; i++)
-		{
-			ControlInstance control = controls[i];
-			if (!IsActive(control) || !control.Info.IsEffectiveAgainst(issue.Info))
-			{
-				continue;
-			}
-
-			float reduction = control.GetDamageReduction();
-			if (weather != null)
-			{
-				reduction *= 1f - control.Info.GetWeatherDamageReductionModifier(weather);
-			}
-			best = Mathf.Max(best, reduction);
-		}
-
-		return Mathf.Clamp01(best);
+		return GetBestReduction(issue, false);
 	}
 
 	private float GetSpreadReduction(CropIssueInstance issue)
+	{
+		return GetBestReduction(issue, true);
+	}
+
+	/// <summary>
+	/// The best damage or spread reduction among the tile's active controls that work against the
+	/// issue, lowered by the active weather's modifier.
+	/// </summary>
+	private float GetBestReduction(CropIssueInstance issue, bool spread)
 	{
 		WeatherData weather = crop.ActiveWeather;
 		float best = 0f;
@@ -346,10 +336,10 @@ public class CropTile
 				continue;
 			}
 
-			float reduction = control.GetSpreadReduction();
+			float reduction = spread ? control.GetSpreadReduction() : control.GetDamageReduction();
 			if (weather != null)
 			{
-				reduction *= 1f - control.Info.GetWeatherSpreadReductionModifier(weather);
+				reduction *= 1f - (spread ? control.Info.GetWeatherSpreadReductionModifier(weather) : control.Info.GetWeatherDamageReductionModifier(weather));
 			}
 			best = Mathf.Max(best, reduction);
 		}
