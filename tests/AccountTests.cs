@@ -239,20 +239,8 @@ public class AccountTests
 	public void BotScriptRunsTheAccountJobs()
 	{
 		Prepare();
-		TestScene.Load();
-		string output = Path.Combine(Application.persistentDataPath, "accounts-output.txt");
-		Bot bot = GameObject.Find("Bot").GetComponent<Bot>();
-		bot.SetTestPath(ScriptPath());
-		bot.SetTestOutput(output);
-		bot.enabled = true;
-		Assert.Equal(0, Frames.Run(20000));
-		string text = File.ReadAllText(output);
+		Assert.Equal(0, TestScene.PlayScript("accounts.txt", out string text));
 		Assert.Contains("MainMenuState.Status = Auth is ok", text);
 		Assert.Contains("MainMenuState.Status = Could not auth", text);
-	}
-
-	static string ScriptPath([CallerFilePath] string here = "")
-	{
-		return Path.Combine(Path.GetDirectoryName(here), "scripts", "accounts.txt");
 	}
 }

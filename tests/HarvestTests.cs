@@ -391,15 +391,7 @@ public class HarvestTests : IDisposable
 	public void BotPlaysARegionToAWinAndAnotherToALoss()
 	{
 		UnityEngine.Random.InitState(4);
-		TestScene.Load();
-		string script = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "scripts", "harvest.txt");
-		string output = Path.Combine(Application.persistentDataPath, "harvest-out.txt");
-		Bot bot = GameObject.Find("Bot").GetComponent<Bot>();
-		bot.SetTestPath(script);
-		bot.SetTestOutput(output);
-		bot.enabled = true;
-		int exit = Frames.Run(60000);
-		string text = File.ReadAllText(output);
+		int exit = TestScene.PlayScript("harvest.txt", out string text, 60000);
 		Assert.True(exit == 0, text);
 		Assert.Contains("Crop.IsComplete = True", text);
 		Assert.Contains("Crop.IsComplete = False", text);

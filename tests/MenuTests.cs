@@ -290,17 +290,8 @@ public class MenuTests
 	[Fact]
 	public void BotPlaysTheMenuScriptEndToEnd()
 	{
-		TestScene.Load();
-		string output = Path.GetTempFileName();
-		Bot bot = GameObject.Find("Bot").GetComponent<Bot>();
-		bot.SetTestPath(Path.Combine(Path.GetDirectoryName(SourceFile()), "scripts", "menus.txt"));
-		bot.SetTestOutput(output);
-		bot.enabled = true;
-		Assert.Equal(0, Frames.Run(20000));
-		string text = File.ReadAllText(output);
+		Assert.Equal(0, TestScene.PlayScript("menus.txt", out string text));
 		Assert.Contains("ok   print GameStateMachine.StateName = RegionSelectState", text);
 		Assert.Contains("ok   print Settings.EnableMusic = False", text);
 	}
-
-	static string SourceFile([CallerFilePath] string path = "") => path;
 }

@@ -15,22 +15,11 @@ public class StartTests
 		Assert.Equal(GameManager.Instance.Levels[0].LevelInfo, GameManager.Instance.Levels[1].LevelInfo.Dependency);
 	}
 
-	static int PlayScript(string script, string output)
-	{
-		TestScene.Load();
-		Bot bot = GameObject.Find("Bot").GetComponent<Bot>();
-		bot.SetTestPath(script);
-		bot.SetTestOutput(output);
-		bot.enabled = true;
-		return Frames.Run(20000);
-	}
-
 	[Fact]
 	public void BotScriptPlaysToTheLevelListIntoItsOutputFile()
 	{
-		string output = Path.GetTempFileName();
-		Assert.Equal(0, PlayScript(Path.Combine(AppContext.BaseDirectory, "scripts", "boot.txt"), output));
-		string[] lines = File.ReadAllLines(output);
+		Assert.Equal(0, TestScene.PlayScript("boot.txt", out string output));
+		string[] lines = output.TrimEnd().Split('\n');
 		Assert.Equal(7, lines.Length);
 		Assert.Equal("ok   print GameStateMachine.StateName = TitleState", lines[1]);
 		Assert.Equal("ok   print GameStateMachine.LevelSelectState.Levels.0.Name = " + GameManager.Instance.Levels[0].Name, lines[6]);
@@ -40,10 +29,10 @@ public class StartTests
 	[Fact]
 	public void AFailingBotStepEndsTheRunAsFailed()
 	{
-		string script = Path.GetTempFileName(), output = Path.GetTempFileName();
+		string script = Path.GetTempFileName();
 		File.WriteAllLines(script, new[] { "wait TitleState", "call GameStateMachine.NoSuchMethod", "print GameStateMachine.StateName" });
-		Assert.NotEqual(0, PlayScript(script, output));
-		string[] lines = File.ReadAllLines(output);
+		Assert.NotEqual(0, TestScene.PlayScript(script, out string output));
+		string[] lines = output.TrimEnd().Split('\n');
 		Assert.Equal(2, lines.Length);
 		Assert.StartsWith("FAIL call GameStateMachine.NoSuchMethod", lines[1]);
 	}

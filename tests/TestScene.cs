@@ -43,6 +43,23 @@ public static class TestScene
 			Frames.Step();
 	}
 
+	/// <summary>
+	/// Loads the scene and plays a Bot script (a name under tests/scripts, or a path) as `+test` does;
+	/// returns the exit code, with the Bot's output.
+	/// </summary>
+	public static int PlayScript(string script, out string output, int frames = 20000)
+	{
+		Load();
+		string outputFile = Path.Combine(Application.persistentDataPath, "bot-output.txt");
+		Bot bot = GameObject.Find("Bot").GetComponent<Bot>();
+		bot.SetTestPath(Path.Combine(AppContext.BaseDirectory, "scripts", script));
+		bot.SetTestOutput(outputFile);
+		bot.enabled = true;
+		int exitCode = Frames.Run(frames);
+		output = File.ReadAllText(outputFile);
+		return exitCode;
+	}
+
 	public static object Get(string path)
 	{
 		return Root.GetValue(path);

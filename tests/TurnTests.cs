@@ -524,17 +524,8 @@ public class TurnTests
 	[Fact]
 	public void BotPlaysTheTurnScript()
 	{
-		string dir = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(dir, "scripts", "turn.txt")))
-			dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-		string output = Path.GetTempFileName();
-		TestScene.Load();
-		Bot bot = GameObject.Find("Bot").GetComponent<Bot>();
-		bot.SetTestPath(Path.Combine(dir, "scripts", "turn.txt"));
-		bot.SetTestOutput(output);
-		bot.enabled = true;
-		Assert.Equal(0, Frames.Run(20000));
-		string[] lines = File.ReadAllLines(output);
+		Assert.Equal(0, TestScene.PlayScript("turn.txt", out string output));
+		string[] lines = output.Split('\n');
 		Assert.Contains("ok   print GameStateMachine.CurrentCrop.GrowthStage = 2", lines);
 		Assert.Contains(lines, l => l.StartsWith("ok   print GameStateMachine.FoundProblemState.FoundProblems.0.CommonName = "));
 	}

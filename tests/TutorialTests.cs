@@ -321,19 +321,7 @@ public class TutorialTests
 	[Fact]
 	public void BotPlaysTheTutorialRegionThroughItsSteps()
 	{
-		string script = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(script, "tests", "scripts", "tutorial.txt")))
-		{
-			script = Path.GetDirectoryName(script.TrimEnd(Path.DirectorySeparatorChar));
-		}
-		string output = Path.GetTempFileName();
-		TestScene.Load();
-		Bot bot = GameObject.Find("Bot").GetComponent<Bot>();
-		bot.SetTestPath(Path.Combine(script, "tests", "scripts", "tutorial.txt"));
-		bot.SetTestOutput(output);
-		bot.enabled = true;
-		int exitCode = Frames.Run(20000);
-		string text = File.ReadAllText(output);
+		int exitCode = TestScene.PlayScript("tutorial.txt", out string text);
 		Assert.True(exitCode == 0, text);
 		Assert.Contains("print GameStateMachine.Tutorial.CurrentStep = GreenValleyStep2", text);
 		Assert.Contains("print GameStateMachine.HintState.HintText = " + Control("ClearDebris").HintText, text);
