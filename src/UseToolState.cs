@@ -199,7 +199,7 @@ public class UseToolStateContext : Context
 				ControlName = selectedControlProperty.Value.ControlName;
 				CategoryColor = selectedControlProperty.Value.GetCategory ().Color;
 				CategoryIcon = selectedControlProperty.Value.GetCategory ().Icon;
-				CategoryName = selectedControlProperty.Value.GetCategory ().LocName;
+				CategoryName = DalnoNor.Framework.Localization.LocalizationManager.Get ().GetString (selectedControlProperty.Value.GetCategory ().LocName);
 				Cost = selectedControlProperty.Value.CostPerTile;
 				SelectionModeText = selectedControlProperty.Value.SelectionModeLocString;
 				// Non-radius modes show the whole field; a radius control only needs its

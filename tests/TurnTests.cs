@@ -1,3 +1,4 @@
+using DalnoNor.Framework.Localization;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -175,6 +176,7 @@ public class TurnTests
 		TestScene.WaitFor("UseToolState");
 		UseToolStateContext tool = Gsm.UseToolState;
 		Assert.False(tool.CanApply);
+		Assert.Equal(LocalizationManager.Get().GetString(Control("ClearDebris").GetCategory().LocName), tool.CategoryName);
 		tool.SelectAll();
 		Assert.Equal(30f, tool.CurrentCost, 3);
 		tool.ClearSelection();
