@@ -25,13 +25,17 @@ public class RegionFailedDialog : Context
     }
 
     /// <summary>
-    /// Saving is shown until the level session save finishes; the dialog opens right away.
+    /// Saving is shown until the level session save finishes; the dialog opens right away. Offline,
+    /// nothing is uploaded.
     /// </summary>
     public void Show()
     {
         IsOpen = true;
-        IsSaving = true;
-        GameManager.Instance.SaveLevelSession().Then((obj) => { IsSaving = false; }, (ex) => { IsSaving = false; });
+        if (GameStateMachine.Instance.Player.IsOfflineMode == false)
+        {
+            IsSaving = true;
+            GameManager.Instance.SaveLevelSession().Then((obj) => { IsSaving = false; }, (ex) => { IsSaving = false; });
+        }
     }
 
     public void Close()
