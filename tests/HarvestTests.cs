@@ -32,7 +32,6 @@ public class HarvestTests : IDisposable
 	/// <summary>Boots, picks the level's region as the menus do and waits for farm select.</summary>
 	static void StartRegion(int level, int region)
 	{
-		UnityEngine.Random.InitState(1);
 		TestScene.Boot();
 		G.HintsEnabled = false;
 		G.TransitionTo("LevelSelectState");
@@ -390,8 +389,7 @@ public class HarvestTests : IDisposable
 	[Fact]
 	public void BotPlaysARegionToAWinAndAnotherToALoss()
 	{
-		UnityEngine.Random.InitState(4);
-		int exit = TestScene.PlayScript("harvest.txt", out string text, 60000);
+		int exit = TestScene.PlayScript("harvest.txt", out string text, 60000, seed: 4);
 		Assert.True(exit == 0, text);
 		Assert.Contains("Crop.IsComplete = True", text);
 		Assert.Contains("Crop.IsComplete = False", text);

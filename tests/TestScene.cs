@@ -13,10 +13,12 @@ public static class TestScene
 {
 	public static Context Root;
 
-	public static void Load()
+	/// <summary>Loads the scene, with UnityEngine.Random seeded so that play repeats.</summary>
+	public static void Load(int seed = 1)
 	{
 		Environment.SetEnvironmentVariable("UNITY_LOG", "0");
 		Frames.Reset();
+		UnityEngine.Random.InitState(seed);
 		string saves = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", saves);
 		MainScene.Load();
@@ -47,9 +49,9 @@ public static class TestScene
 	/// Loads the scene and plays a Bot script (a name under tests/scripts, or a path) as `+test` does;
 	/// returns the exit code, with the Bot's output.
 	/// </summary>
-	public static int PlayScript(string script, out string output, int frames = 20000)
+	public static int PlayScript(string script, out string output, int frames = 20000, int seed = 1)
 	{
-		Load();
+		Load(seed);
 		string outputFile = Path.Combine(Application.persistentDataPath, "bot-output.txt");
 		Bot bot = GameObject.Find("Bot").GetComponent<Bot>();
 		bot.SetTestPath(Path.Combine(AppContext.BaseDirectory, "scripts", script));
