@@ -25,12 +25,18 @@ public class TurnTests
 		TestScene.WaitFor("RegionSelectState");
 		Gsm.RegionSelectState.OnRegionSelect(Gsm.RegionSelectState.Regions[1]);
 		TestScene.WaitFor("FarmSelectState");
+		EnterFarm();
+		return Gsm.CurrentCrop;
+	}
+
+	/// <summary>From farm select, once the camera has arrived, into the farm through its intro.</summary>
+	static void EnterFarm()
+	{
 		TestScene.Run(30);
 		Gsm.FarmSelectState.SelectFarm();
 		TestScene.WaitFor("FarmIntroState");
 		Gsm.FarmIntroState.Close();
 		TestScene.WaitFor("MainGameState");
-		return Gsm.CurrentCrop;
 	}
 
 	static void Tap(int x, int y)
@@ -408,11 +414,7 @@ public class TurnTests
 		ApplyAdvice();
 		Gsm.ApplyAdviceState.Continue();
 		TestScene.WaitFor("FarmSelectState");
-		TestScene.Run(30);
-		Gsm.FarmSelectState.SelectFarm();
-		TestScene.WaitFor("FarmIntroState");
-		Gsm.FarmIntroState.Close();
-		TestScene.WaitFor("MainGameState");
+		EnterFarm();
 		ApplyAdvice();
 		Gsm.ApplyAdviceState.Continue();
 		TestScene.WaitFor("FarmSelectState");
