@@ -453,7 +453,7 @@ public class CropGrid : Context
 
     public bool CanSpend(float amount)
     {
-        // The money already committed to this turn's unapplied controls is held back, so with 100
+        // The money already committed to this turn's pending controls is held back, so with 100
         // money and a 30 turn cost only 70 can be spent.
         return (this.Money - this.TurnCost) >= amount;
     }
@@ -855,11 +855,11 @@ public class CropGrid : Context
                 {
                     AddNotification(new Notification_AddedControl(control.Info));
                     // Refill does not add a second instance; the existing one is marked for
-                    // refill, and the new control object is dropped.
+                    // refill once applied, and the new control object is dropped.
                     ControlInstance cInst = GetControlInstance(control.Info);
                     if (cInst != null)
                     {
-                        cInst.NeedsRefill = true;
+                        cInst.NeedsRefill = cInst.IsApplied;
                     }
                     else
                     {
@@ -1065,9 +1065,9 @@ public class CropGrid : Context
         float cost = 0;
         foreach (ControlInstance control in controls)
         {
-            // Only controls that are still pending count toward the turn cost; applied ones are
-            // paid and ones being edited are left out.
-            if (!control.IsApplied && !control.IsEditing)
+            // Only controls that are still pending (unapplied or awaiting a refill) count toward
+            // the turn cost; applied ones are paid and ones being edited are left out.
+            if ((!control.IsApplied || control.NeedsRefill) && !control.IsEditing)
             {
                 cost += control.Cost;
             }

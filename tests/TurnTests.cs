@@ -526,6 +526,32 @@ public class TurnTests
 	}
 
 	[Fact]
+	public void RefillPickedTwiceBeforeApplyingIsLaidOnTheCrop()
+	{
+		CropGrid crop = Farm();
+		crop.GrowthStage = 1;
+		Choose("CopperFungicide");
+		Choose("CopperFungicide");
+		ControlInstance copper = crop.Controls.Single();
+		Assert.False(copper.NeedsRefill);
+		Drain(crop.Sim.ApplyAdvice());
+		Assert.All(crop.AllTiles, t => Assert.True(t.HasControl(copper)));
+	}
+
+	[Fact]
+	public void APendingRefillIsHeldBackFromTheMoneyToSpend()
+	{
+		CropGrid crop = Farm();
+		crop.GrowthStage = 1;
+		Choose("CopperFungicide");
+		Drain(crop.Sim.ApplyAdvice());
+		Choose("CopperFungicide");
+		Assert.Equal(10f, crop.TurnCost);
+		crop.Money = 15;
+		Assert.False(crop.CanSpend(10));
+	}
+
+	[Fact]
 	public void BotPlaysTheTurnScript()
 	{
 		Assert.Equal(0, TestScene.PlayScript("turn.txt", out string output));
