@@ -178,6 +178,7 @@ public class LoginStateContext : Context
     private void LogoutComplete(string stateCallback = null)
     {
         GameManager.Instance.ResetProgression();
+        GameManager.Instance.LocalSave = new LocalGameSave();
         GameStateMachine.Instance.Player.IsOfflineMode = true;
 
         ServerAPI.Instance.UserUniqueID = null;

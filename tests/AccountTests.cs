@@ -68,6 +68,16 @@ public class AccountTests
 		return gsm.MainMenuState.Status;
 	}
 
+	/// <summary>Queues a passed, unsent session in the device save, logs out and logs in as the given account.</summary>
+	static void QueueSessionThenLogInAs(GameStateMachine gsm, string email)
+	{
+		GameManager.Instance.LocalSave.AddGameSession(new DBLevelSession { LevelId = FirstRegion().RegionInfo.Id, Passed = true });
+		gsm.LoginState.Logout("LoginState");
+		TestScene.WaitFor("LoginState");
+		Login(gsm, email);
+		TestScene.WaitFor("MainMenuState");
+	}
+
 	static RegionInfoContext FirstRegion()
 	{
 		return GameManager.Instance.RegionLookup.Values.First();
@@ -99,11 +109,7 @@ public class AccountTests
 		Assert.False(FirstRegion().IsComplete);
 
 		// A passed region whose upload was never made stays queued in this account's device save.
-		GameManager.Instance.LocalSave.AddGameSession(new DBLevelSession { LevelId = FirstRegion().RegionInfo.Id, Passed = true });
-		gsm.LoginState.Logout("LoginState");
-		TestScene.WaitFor("LoginState");
-		Login(gsm, email);
-		TestScene.WaitFor("MainMenuState");
+		QueueSessionThenLogInAs(gsm, email);
 		Assert.Equal(1, GameServer.LevelSessionCount(email));
 		Assert.Empty(GameManager.Instance.LocalSave.LevelSessions);
 		Assert.True(FirstRegion().IsComplete);
@@ -196,6 +202,18 @@ public class AccountTests
 		Assert.True(gsm.Player.IsOfflineMode);
 		Assert.False(gsm.Social.IsAuthenticated);
 		Assert.StartsWith("Could not auth", CheckAuth(gsm));
+	}
+
+	[Fact]
+	public void AfterALogoutTheNextAccountStartsWithoutThePreviousPlayersSessions()
+	{
+		GameStateMachine gsm = BootToLogin();
+		string first = Register(gsm), second = Register(gsm);
+		Login(gsm, first);
+		TestScene.WaitFor("MainMenuState");
+		QueueSessionThenLogInAs(gsm, second);
+		Assert.Equal(0, GameServer.LevelSessionCount(second));
+		Assert.False(FirstRegion().IsComplete);
 	}
 
 	[Fact]
