@@ -58,6 +58,11 @@ public class PostHarvestStateContext : Context
 
             if (winRegion.Level.IsComplete && wasComplete != false)
             {
+                // The passed dialog is skipped here, so the region's achievement is unlocked as it would.
+                if (winRegion.RegionInfo.Achievement != null)
+                {
+                    winRegion.RegionInfo.Achievement.Unlock();
+                }
                 GameStateMachine.Instance.LevelSelectState.CompletedLevel = winRegion.Level;
                 GameStateMachine.Instance.LevelSelectState.bShowLevelCompleteDialog = true;
                 GameStateMachine.Instance.LevelCompleteDialog.IsUnlocked = dependentUnlocked;

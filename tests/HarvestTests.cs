@@ -299,9 +299,11 @@ public class HarvestTests : IDisposable
 	}
 
 	[Fact]
-	public void WinningTheLevelsLastRegionShowsTheLevelCompleteDialog()
+	public void WinningTheLevelsLastRegionShowsTheLevelCompleteDialogAndUnlocksBothAchievements()
 	{
 		StartRegion(0, 1);
+		GameServicesPlatform.User = "farmer";
+		GameServicesPlatform.SignIn();
 		G.RegionSelectState.Regions[0].IsComplete = true;
 		WorldsManager.Instance.Farms.Single(f => f != Crop).IsComplete = true;
 		EndStages(5);
@@ -313,6 +315,8 @@ public class HarvestTests : IDisposable
 		Assert.Same(GameManager.Instance.Levels[0], G.LevelCompleteDialog.Level);
 		Assert.True(G.LevelCompleteDialog.IsUnlocked);
 		Assert.False(GameManager.Instance.Levels[1].IsLocked);
+		Assert.Contains(G.RegionSelectState.Regions[1].RegionInfo.Achievement.Id, GameServicesPlatform.UnlockedAchievements);
+		Assert.Contains(GameManager.Instance.Levels[0].LevelInfo.Achievement.Id, GameServicesPlatform.UnlockedAchievements);
 	}
 
 	[Fact]
