@@ -8,6 +8,8 @@ using UnityEngine.UI;
 
 public class LayoutGroupItemsSetterPooled : GameObjectItemsSetter<LayoutGroup>
 {
+    private Coroutine clearRoutine;
+
     /// <summary>
     /// Instances come from the shared pool keyed by Prefab, so every Get must be paired with a
     /// Release against the same Prefab.
@@ -30,15 +32,18 @@ public class LayoutGroupItemsSetterPooled : GameObjectItemsSetter<LayoutGroup>
     {
         base.OnDisable();
 
-        CoroutineHelper.Instance.StartCoroutine( ClearItemsDeferred() );
+        clearRoutine = CoroutineHelper.Instance.StartCoroutine( ClearItemsDeferred() );
     }
 
     protected override void OnEnable()
     {
         base.OnEnable();
 
-        // Rebuilds items from the bound collection on enable, because the deferred clear has
-        // already returned them to the pool.
+        // A deferred clear still pending from a disable in this frame would empty the rebuilt items.
+        if (clearRoutine != null)
+            CoroutineHelper.Instance.StopCoroutine( clearRoutine );
+        // Rebuilds items from the bound collection on enable, because the deferred clear may
+        // already have returned them to the pool.
         OnValueChanged( collection );
     }
 

@@ -25,6 +25,7 @@ public class ScrollRectItemsSetterVirtual : GameObjectItemsSetter<ScrollRect>
 
 
     private int oldIndex;
+    private Coroutine clearRoutine;
     private List<RectTransform> itemOrder = new List<RectTransform>();
 
     /// <summary>
@@ -65,6 +66,9 @@ public class ScrollRectItemsSetterVirtual : GameObjectItemsSetter<ScrollRect>
     {
         base.OnEnable();
 
+        // A deferred clear still pending from a disable in this frame would empty the items.
+        if (clearRoutine != null)
+            CoroutineHelper.Instance.StopCoroutine( clearRoutine );
         Target.normalizedPosition = new Vector2( 0, 0 );
         oldIndex = 0;
         UpdateAllItems();
@@ -74,7 +78,7 @@ public class ScrollRectItemsSetterVirtual : GameObjectItemsSetter<ScrollRect>
     {
         base.OnDisable();
 
-        CoroutineHelper.Instance.StartCoroutine( ClearItemsDeferred() );
+        clearRoutine = CoroutineHelper.Instance.StartCoroutine( ClearItemsDeferred() );
     }
 
     private IEnumerator ClearItemsDeferred()

@@ -216,7 +216,7 @@ public class UIGraph : Graphic {
             diff = p2 - p1;
             normal = new Vector2(-diff.y, diff.x).normalized;
 
-            vertex.position = p1 - normal * LineWidth;
+            vertex.position = p2 + normal * LineWidth;
             if (EnableAlpha) {
                 vertex.color = lineColor * 0;
             } else {
@@ -225,7 +225,7 @@ public class UIGraph : Graphic {
             vertex.uv0 = Vector2.zero;
             verts.Add(vertex);
 
-            vertex.position = p2 + normal * LineWidth;
+            vertex.position = p2 - normal * LineWidth;
             if (EnableAlpha) {
                 vertex.color = lineColor * 0;
             } else {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DalnoNor.Framework.Localization;
@@ -217,6 +218,12 @@ public class UiComponentTests
 		Assert.Equal("Item 1", shown()[0]);
 		Assert.Equal("Item 20", shown()[19]);
 		Assert.Same(list.List[0], setter.transform.GetChild(0).GetComponent<ContextHolder>().Context);
+
+		// Hidden and shown again in one frame: the clear deferred by the hide does not empty it.
+		setter.gameObject.SetActive(false);
+		setter.gameObject.SetActive(true);
+		TestScene.Run(2);
+		Assert.Equal(20, shown().Length);
 	}
 
 	[Fact]
@@ -256,6 +263,14 @@ public class UiComponentTests
 
 		list.List.Remove(list.List[5]);
 		Assert.Equal("4:4 5:6 6:7 7:8 8:9", cards());
+
+		// Hidden and shown again in one frame: the clear deferred by the hide does not empty it.
+		scroll.gameObject.SetActive(false);
+		scroll.gameObject.SetActive(true);
+		TestScene.Run(2);
+		scroll.horizontalNormalizedPosition = 0.1f;
+		TestScene.Run(1);
+		Assert.Equal("2:2 3:3 4:4 5:6 6:7", cards());
 	}
 
 	[Fact]
@@ -279,6 +294,21 @@ public class UiComponentTests
 		populate.Invoke(graph, new object[] { mesh });
 		Assert.Equal(2 * 3, mesh.currentVertCount);
 		Assert.Equal(6 * 2, mesh.currentIndexCount);
+	}
+
+	[Fact]
+	public void UIGraphCurveEndsItsLastSegmentAtTheLastPoint()
+	{
+		Frames.Reset();
+		var graph = new GameObject("Graph").AddComponent<UIGraph>();
+		var verts = new List<UIVertex>();
+		var points = new List<Vector2> { new Vector2(0, 0), new Vector2(10, 0), new Vector2(20, 0) };
+		typeof(UIGraph).GetMethod("DrawLine", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(graph, new object[] { verts, new List<int>(), points, Color.white });
+		Assert.Equal(new Vector3(10, 2, 0), verts[2].position);
+		Assert.Equal(new Vector3(10, -2, 0), verts[3].position);
+		Assert.Equal(new Vector3(20, 2, 0), verts[4].position);
+		Assert.Equal(new Vector3(20, -2, 0), verts[5].position);
 	}
 
 	[Fact]
