@@ -214,6 +214,15 @@ public class FrameworkTests
 	}
 
 	[Fact]
+	public void SimpleTweenAnimatorAtItsDefaultsFindsNoAnimationWithoutThrowing()
+	{
+		Frames.Reset();
+		var animator = new GameObject("Panel").AddComponent<SimpleTweenAnimator>();
+		animator.PlayAnimationByName(animator.StartTweenName);
+		Assert.False(animator.IsPlaying);
+	}
+
+	[Fact]
 	public void GameObjectPoolHandsOutAndTakesBackInstances()
 	{
 		Frames.Reset();

@@ -54,14 +54,15 @@ namespace UnityEngine {
 		internal static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 		internal static bool IsDictionary(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>); }
 
-		// Unity never leaves a serialized array, list or [Serializable] class field null.
+		// Unity never leaves a serialized string, array, list or [Serializable] class field null.
 		internal static void FillNulls(object target, int depth) {
 			if (depth > 7) return;
 			foreach (FieldInfo f in Fields(target.GetType())) {
 				Type t = f.FieldType;
 				object v = f.GetValue(target);
 				if (v == null) {
-					if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+					if (t == typeof(string)) v = "";
+					else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
 					else if (IsList(t)) v = Activator.CreateInstance(t);
 					else if (!t.IsValueType && IsPlainSerializable(t)) v = New(t);
 					else continue;
