@@ -250,6 +250,7 @@ public class TutorialTests
 
 		float money = crop.Money;
 		Play(sim.ExploreArea(new Vector2i(2, 2)));
+		Play(sim.ExploreArea(new Vector2i(5, 5)));
 		int monitored = crop.AllTiles.Count(t => t.IsMonitored);
 		Assert.True(monitored > 1 && crop.Money < money);
 		crop.PlantCropType(crop.CropTypeInfo);
@@ -273,7 +274,7 @@ public class TutorialTests
 		{
 		}
 		List<string> texts = crop.LatestNotifications.Select(n => n.Text).ToList();
-		Assert.Single(texts, t => t.StartsWith("Monitored " + monitored + " tiles for "));
+		Assert.Single(texts, t => t == "Monitored " + monitored + " tiles for " + (monitored * (double)crop.CropTypeInfo.MonitorCostPerTile).ToString("0.##"));
 		Assert.Equal(new[] { "Tomato planted", "Clear debris and rogue plants added to the plan", "Clear debris and rogue plants applied", "Advice applied" },
 			texts.Skip(1).Take(4));
 		Assert.Contains("Rain on Copper fungicide", texts);
