@@ -209,55 +209,29 @@ public class UIGraph : Graphic {
 
         // The trailing pair supplies the last segment's far vertices; with EnableAlpha it is fully
         // transparent.
-        if (!UseLines) {
-            p1 = points[points.Count - 2];
-            p2 = points[points.Count - 1];
+        p1 = points[points.Count - 2];
+        p2 = points[points.Count - 1];
 
-            diff = p2 - p1;
-            normal = new Vector2(-diff.y, diff.x).normalized;
+        diff = p2 - p1;
+        normal = new Vector2(-diff.y, diff.x).normalized;
 
-            vertex.position = p2 + normal * LineWidth;
-            if (EnableAlpha) {
-                vertex.color = lineColor * 0;
-            } else {
-                vertex.color = lineColor;
-            }
-            vertex.uv0 = Vector2.zero;
-            verts.Add(vertex);
-
-            vertex.position = p2 - normal * LineWidth;
-            if (EnableAlpha) {
-                vertex.color = lineColor * 0;
-            } else {
-                vertex.color = lineColor;
-            }
-            vertex.uv0 = Vector2.up;
-            verts.Add(vertex);
+        vertex.position = p2 + normal * LineWidth;
+        if (EnableAlpha) {
+            vertex.color = lineColor * 0;
         } else {
-            p1 = points[points.Count - 2];
-            p2 = points[points.Count - 1];
-
-            diff = p2 - p1;
-            normal = new Vector2(-diff.y, diff.x).normalized;
-
-            vertex.position = p2 + normal * LineWidth;
-            if (EnableAlpha) {
-                vertex.color = lineColor * 0;
-            } else {
-                vertex.color = lineColor;
-            }
-            vertex.uv0 = Vector2.zero;
-            verts.Add(vertex);
-
-            vertex.position = p2 - normal * LineWidth;
-            if (EnableAlpha) {
-                vertex.color = lineColor * 0;
-            } else {
-                vertex.color = lineColor;
-            }
-            vertex.uv0 = Vector2.up;
-            verts.Add(vertex);
+            vertex.color = lineColor;
         }
+        vertex.uv0 = Vector2.zero;
+        verts.Add(vertex);
+
+        vertex.position = p2 - normal * LineWidth;
+        if (EnableAlpha) {
+            vertex.color = lineColor * 0;
+        } else {
+            vertex.color = lineColor;
+        }
+        vertex.uv0 = Vector2.up;
+        verts.Add(vertex);
     }
 
     /// <summary>
