@@ -58,7 +58,7 @@ public class PostHarvestStateContext : Context
 
             if (winRegion.Level.IsComplete && wasComplete != false)
             {
-                // The passed dialog is skipped here, so the region's achievement is unlocked as it would.
+                // The passed dialog is not shown on this path, so the region's achievement is unlocked here as it does.
                 if (winRegion.RegionInfo.Achievement != null)
                 {
                     winRegion.RegionInfo.Achievement.Unlock();
