@@ -355,9 +355,8 @@ public class ControlInstance : Slash.Unity.DataBind.Core.Data.Context
 						ParticleManager.Instance.Emit("CropSpray", tile.WorldPosition, controlInfo.ParticleEffectCount, controlInfo.ParticleEffectColor);
 				}
 
-				// This wait runs even when animate is false, so the coroutine always takes at
-				// least 0.025 seconds per tile.
-				yield return new WaitForSeconds(0.025f);
+				if (animate)
+					yield return new WaitForSeconds(0.025f);
 				// A control with no turns is never attached to tiles. The HasControl check stops a
 				// tile getting the same instance twice.
 				if (controlInfo.NumTurns > 0 && !tile.HasControl(this))

@@ -115,6 +115,11 @@ public class ControlSelectionDialogCardBase : Slash.Unity.DataBind.Core.Data.Con
 		for (int i = 0; i < control.NotEffectiveAgainstIssues.Count; i++)
 		{
 			var issue = control.NotEffectiveAgainstIssues[i];
+			if (issue == null)
+			{
+				Debug.LogError("Found missing item in NotEffectiveAgainstIssues at index: " + i + " in control: " + control.ControlName, control);
+				continue;
+			}
 			string s = issue.Name;
 			if (targets.Contains(s))
 				targets.Remove(s);

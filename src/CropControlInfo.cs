@@ -597,6 +597,6 @@ public static class CropControlSelectionModeExtensions {
     /// looks up.
     /// </summary>
     public static string ToLocString(this CropControlSelectionMode value) {
-        return LocalizationManager.Get().GetString("CONTROL_SELECTION_MODE." + value.ToString().ToUpper(), null);
+        return LocalizationManager.Get().GetString("CONTROL_SELECTION_MODE." + value.ToString().ToUpperInvariant(), null);
     }
 }

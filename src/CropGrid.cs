@@ -1154,6 +1154,7 @@ public class CropGrid : Context
         }
 
         controls.Clear();
+        selectedControls.Clear();
 
         for (int x = 0; x < this.Width; x++)
         {

@@ -10,6 +10,6 @@ public static class CropIssueTypeExtensions {
 	/// For example, an enum value named Pest gives the key "CROP_ISSUE_TYPE.PEST".
 	/// </summary>
 	public static string GetLocKey(this CropIssueType issueType) {
-		return "CROP_ISSUE_TYPE." + issueType.ToString().ToUpper();
+		return "CROP_ISSUE_TYPE." + issueType.ToString().ToUpperInvariant();
 	}
 }

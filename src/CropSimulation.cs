@@ -960,9 +960,8 @@ public class CropSimulation : MonoBehaviour
             {
                 CropTile tile = crop.GridTiles[x, y];
 
-                // Monitor() is called again on every check, so each call gets a fresh enumerator;
-                // the loop ends only when a fresh one finishes on its first step.
-                while (tile.Monitor().MoveNext())
+                IEnumerator it = tile.Monitor();
+                while (it.MoveNext())
                 {
                     yield return null;
                 }

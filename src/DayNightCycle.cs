@@ -104,7 +104,7 @@ public class DayNightCycle : MonoBehaviour
 
     /// <summary>
     /// Finds the surrounding keyframes and lerps between them; a pair wrapping past 2400 is
-    /// measured to 2400, e.g. 2200 to 200 spans 200.
+    /// measured across midnight, e.g. 2200 to 200 spans 400.
     /// </summary>
     private void SetTimeOfDay(float time)
     {
@@ -114,10 +114,14 @@ public class DayNightCycle : MonoBehaviour
         Data.GetKeyFrames(time, out beginFrame, out endFrame);
 
         float timeDif = time - beginFrame.Time;
+        if (timeDif < 0)
+        {
+            timeDif += 2400;
+        }
         float totalTime;
         if(endFrame.Time < beginFrame.Time)
         {
-            totalTime = 2400 - beginFrame.Time;
+            totalTime = 2400 - beginFrame.Time + endFrame.Time;
         }
         else
         {

@@ -7,6 +7,7 @@ using UnityEngine;
 public class RainPlane : MonoBehaviour
 {
     private Material materialClone;
+    private Mesh mesh;
 
     public Bounds Bounds;
     public Material RainMaterial;
@@ -29,6 +30,7 @@ public class RainPlane : MonoBehaviour
     void OnDestroy()
     {
         DestroyImmediate(materialClone);
+        DestroyImmediate(mesh);
     }
 
     void GenerateMesh()
@@ -38,7 +40,7 @@ public class RainPlane : MonoBehaviour
         var meshRenderer = gameObject.GetComponent<MeshRenderer>();
         meshRenderer.material = materialClone;
 
-        var mesh = new Mesh();
+        mesh = new Mesh();
 
         CachedMeshInfo planeMesh = MeshDataCache.GetMesh(PlaneMesh);
 

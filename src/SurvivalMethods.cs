@@ -27,6 +27,6 @@ public static class SurvivalMethodsExtensions {
     /// renaming a member changes its localization key.
     /// </summary>
     public static string ToLocString (this SurvivalMethods survivalMethod) {
-        return LocalizationManager.Get ().GetString ("SURVIVAL_METHODS." + survivalMethod.ToString ().ToUpper (), null);
+        return LocalizationManager.Get ().GetString ("SURVIVAL_METHODS." + survivalMethod.ToString ().ToUpperInvariant (), null);
     }
 } 

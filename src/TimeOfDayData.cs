@@ -16,12 +16,13 @@ public class TimeOfDayData : ScriptableObject {
 
 	/// <summary>
 	/// Expects KeyFrames sorted by ascending Time with at least two entries. It picks the last
-	/// frame whose Time is at or below time, and the frame after it, wrapping to the first.
+	/// frame whose Time is at or below time, and the frame after it, wrapping to the first; a time
+	/// before the first frame falls between the last frame and the first.
 	/// </summary>
 	public void GetKeyFrames(float time, out KeyFrame left, out KeyFrame right)
 	{
-		left = KeyFrames[0];
-		right = KeyFrames[1];
+		left = KeyFrames[KeyFrames.Length - 1];
+		right = KeyFrames[0];
 
 		for (int i = 0; i < KeyFrames.Length; i++) {
 			KeyFrame frameA = KeyFrames[i];

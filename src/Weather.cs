@@ -29,7 +29,7 @@ public static class WeatherTypeExtensions {
     /// changes the key.
     /// </summary>
     public static string ToLocString (this WeatherType e) {
-        return LocalizationManager.Get ().GetString ("WEATHER_TYPE." + e.ToString().ToUpper(), null);
+        return LocalizationManager.Get ().GetString ("WEATHER_TYPE." + e.ToString().ToUpperInvariant(), null);
     }
 }
 
@@ -38,7 +38,7 @@ public static class WeatherTempExtensions {
     /// The key follows the same pattern, for example "WEATHER_TEMP.HOT".
     /// </summary>
     public static string ToLocString (this WeatherTemp e) {
-        return LocalizationManager.Get ().GetString ("WEATHER_TEMP." + e.ToString().ToUpper(), null);
+        return LocalizationManager.Get ().GetString ("WEATHER_TEMP." + e.ToString().ToUpperInvariant(), null);
     }
 }
 
@@ -47,6 +47,6 @@ public static class WeatherMoistureExtensions {
     /// The key follows the same pattern, for example "WEATHER_MOISTURE.WET".
     /// </summary>
     public static string ToLocString (this WeatherMoisture e) {
-        return LocalizationManager.Get ().GetString ("WEATHER_MOISTURE." + e.ToString().ToUpper(), null);
+        return LocalizationManager.Get ().GetString ("WEATHER_MOISTURE." + e.ToString().ToUpperInvariant(), null);
     }
 }

@@ -294,6 +294,11 @@ public class TurnTests
 		Choose("InsectNetting");
 		TestScene.WaitFor("MainGameState");
 		Assert.Equal(18f, crop.TurnCost);
+
+		// Without animation the whole field is covered in one step.
+		ControlInstance netting = crop.Controls.Last();
+		Assert.False(netting.ApplyControl(false).MoveNext());
+		Assert.All(crop.AllTiles, t => Assert.True(t.HasControl(netting)));
 	}
 
 	[Fact]
@@ -331,9 +336,11 @@ public class TurnTests
 	public void ControlCardOpensForInfoAndInstanceAndGoesBack()
 	{
 		CropGrid crop = Farm();
+		Control("BtSpray").NotEffectiveAgainstIssues.Add(null); // a missing entry is passed over
 		Gsm.ShowControlCardForInfo(Control("BtSpray"));
 		TestScene.WaitFor("ControlViewDialogState");
 		Assert.Equal(Control("BtSpray").ControlName, Gsm.ControlViewDialogState.Control.ControlName);
+		Assert.Equal(Issue("Aphids").Name, Gsm.ControlViewDialogState.Control.ExclusionsText);
 		Gsm.ControlViewDialogState.Close();
 		TestScene.WaitFor("MainGameState");
 

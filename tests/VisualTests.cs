@@ -288,6 +288,16 @@ public class VisualTests
 		Material gradient = BackgroundGradient.Instance.GetComponent<MeshRenderer>().sharedMaterial;
 		Near(set.BackgroundGradientTop, gradient.GetColor("_Color0"), 0.01f);
 		Near(set.BackgroundGradientBottom, gradient.GetColor("_Color1"), 0.01f);
+
+		// A pair across midnight, 2100 (ambient 0) to 300 (ambient 1), spans 600 on both sides of it.
+		Resources.Load<TimeOfDayData>("Lighting/SunTimeOfDay").KeyFrames = new[] { new TimeOfDayData.KeyFrame { Time = 300 },
+			new TimeOfDayData.KeyFrame { Time = 1200 }, new TimeOfDayData.KeyFrame { Time = 2100, AmbientIntensity = 0 } };
+		foreach (float clock in new[] { 2300f, 100f })
+		{
+			day.CurrentTime = clock;
+			TestScene.Run(1);
+			Assert.Equal((clock + 300) % 2400 / 600, RenderSettings.ambientIntensity, 3);
+		}
 	}
 
 	[Fact]
