@@ -77,7 +77,8 @@ public class CSVParser
 			data.ColumnLookup.Add(data.Columns[i], i);
 		}
 
-		string	lines = sr.ReadToEnd();
+		// The closing newline ends the last row like any other, also when its last cell is quoted.
+		string	lines = sr.ReadToEnd() + "\n";
 
 		int								lineIndex = -1;
 		
@@ -127,10 +128,14 @@ public class CSVParser
 			else if ((c == sepChar || c == '\n' || lineIndex == lines.Length - 1) && !insideQuotes)
 			{
 				// Trim also removes the '\r' of CRLF line endings.
-				values[columnIndex] = cellBuilder.ToString().Trim();
+				// Cells past the header's columns are dropped.
+				if (columnIndex < values.Length)
+				{
+					values[columnIndex] = cellBuilder.ToString().Trim();
 
-				if (values[columnIndex].Length > 0)
-					++cellsRead;
+					if (values[columnIndex].Length > 0)
+						++cellsRead;
+				}
 
 				cellBuilder.Length = 0;
 				++columnIndex;
@@ -139,7 +144,7 @@ public class CSVParser
 				{
 					// A row with fewer cells than the header, or with every cell empty, is dropped
 					// silently.
-					if (!insideComment && cellsRead > 0 && columnIndex == values.Length)
+					if (!insideComment && cellsRead > 0 && columnIndex >= values.Length)
 					{
 						data.Rows.Add(values);
 					}

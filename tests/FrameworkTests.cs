@@ -48,7 +48,17 @@ public class FrameworkTests
 		Assert.Equal(SimplePromise.SimplePromiseState.Pending, timer.CurrentState);
 		TestScene.Run(6);
 		Assert.Equal(SimplePromise.SimplePromiseState.Resolved, timer.CurrentState);
+
+		var pending = new SimplePromise();
+		SimplePromise waited = SimplePromise.WaitFor(WaitOn(pending));
+		TestScene.Run(3);
+		Assert.Equal(SimplePromise.SimplePromiseState.Pending, waited.CurrentState);
+		pending.Resolve();
+		TestScene.Run(1);
+		Assert.Equal(SimplePromise.SimplePromiseState.Resolved, waited.CurrentState);
 	}
+
+	static System.Collections.IEnumerator WaitOn(SimplePromise promise) { yield return SimplePromise.YieldOn(promise); }
 
 	static LocalizationData Strings(string language, string[] keys, params string[] values)
 	{
@@ -118,6 +128,11 @@ public class FrameworkTests
 		Assert.Equal(2, data.Rows.Count);
 		Assert.Equal(new[] { "A", "one\ttwo" }, data.Rows[0]);
 		Assert.Equal(new[] { "B", "plain" }, data.Rows[1]);
+
+		File.WriteAllText(file, "Key\tText\nA\tone\t\nB\t\"two\"");
+		data = CSVParser.Load(file);
+		Assert.Equal(new[] { "A", "one" }, data.Rows[0]);
+		Assert.Equal(new[] { "B", "two" }, data.Rows[1]);
 	}
 
 	[Fact]

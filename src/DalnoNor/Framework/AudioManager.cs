@@ -20,6 +20,7 @@ namespace DalnoNor.Framework
 		private int						currentAudioSource;
 		private float					musicCrossFade;
 		private float					musicCrossFadeTarget;
+		private float					musicCrossFadeVelocity;
 
 		private AudioMixer				mixer;
 		private AudioMixerGroup			grpMaster;
@@ -137,9 +138,7 @@ namespace DalnoNor.Framework
 
 		private	void	Update()
 		{
-			float	velocity = 0;
-
-            musicCrossFade = Mathf.SmoothDamp(musicCrossFade, musicCrossFadeTarget, ref velocity, Time.deltaTime * CrossFadeSpeed, CrossFadeMaxSpeed);
+            musicCrossFade = Mathf.SmoothDamp(musicCrossFade, musicCrossFadeTarget, ref musicCrossFadeVelocity, Time.deltaTime * CrossFadeSpeed, CrossFadeMaxSpeed);
 
 			// The two volumes always add up to 1.
 			this.musicAudios[0].volume = this.musicCrossFade;

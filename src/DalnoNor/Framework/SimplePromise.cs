@@ -67,7 +67,7 @@ namespace DalnoNor.Framework
 	        resolve(null);
 	    }
 
-	    public static System.Collections.IEnumerable YieldOn(SimplePromise promise)
+	    public static System.Collections.IEnumerator YieldOn(SimplePromise promise)
 	    {
 	        while (promise.CurrentState == SimplePromiseState.Pending)
 	        {

@@ -158,7 +158,7 @@ namespace DalnoNor.Framework.SimpleTweens
 
         /// <summary>
         /// Indexed in parallel with currentAnimations.Animations; entries for missing paths stay
-        /// null, and UpdateObject then throws on them.
+        /// null and are skipped.
         /// </summary>
         AnimationCacheData[] animationObjectBinding;
         Dictionary<RectTransform, AnimationCacheData> startValues = new Dictionary<RectTransform, AnimationCacheData>();
@@ -196,7 +196,8 @@ namespace DalnoNor.Framework.SimpleTweens
         {
             foreach (AnimationCacheData cacheData in animationObjectBinding)
             {
-                cacheData.StartAlpha = GetAlpha(cacheData.Target);
+                if (cacheData != null)
+                    cacheData.StartAlpha = GetAlpha(cacheData.Target);
             }
         }
 
@@ -290,7 +291,8 @@ namespace DalnoNor.Framework.SimpleTweens
                 SimpleTweenData data = anim.AnimationTack.GetTweenAtTime(deltaTime,out delta);
 
 
-                UpdateObject(animationObjectBinding[i], delta, data);
+                if (animationObjectBinding[i] != null)
+                    UpdateObject(animationObjectBinding[i], delta, data);
             }
         }
         
