@@ -121,14 +121,19 @@ public class ActiveIfCheck : DataProvider
                     object secondEnum = Enum.Parse(type, (string)secondValue);
                     return object.Equals(firstValue, secondEnum);
                 }
-                catch (System.ArgumentException)
+                catch (Exception e) when (e is ArgumentException || e is OverflowException)
                 {
-                    // A string that names no member of the enum counts as a match.
-                    return true;
+                    // A string that names no member of the enum does not match.
+                    return false;
                 }
             }
-            // Any other failed conversion counts as a match.
-            return true;
+            // Any other failed conversion does not match.
+            return false;
+        }
+        catch (Exception e) when (e is FormatException || e is OverflowException)
+        {
+            // A string that does not read as the first value's type does not match.
+            return false;
         }
     }
     #endregion

@@ -78,7 +78,6 @@ public class FloatLerpProvider : DataProvider
 		float normalized = elapsed / duration;
 		if (normalized >= 1) {
 			isLerping = false;
-			EndChange.Invoke ();
 			// The value snaps to the curve's end weight, so a curve ending at 1 lands exactly on
 			// the target.
 			currentValue = Mathf.Lerp (startValue, targetValue, LerpCurve.Evaluate (duration));
@@ -88,6 +87,10 @@ public class FloatLerpProvider : DataProvider
 			currentValue = Mathf.Lerp (startValue, targetValue, LerpCurve.Evaluate (elapsed));
 		}
 		OnValueChanged(currentValue);
+		// EndChange comes after the final value is shown, so its listeners read that value.
+		if (normalized >= 1) {
+			EndChange.Invoke ();
+		}
 	}
 	#endregion
 }

@@ -92,8 +92,8 @@ public class IndexOfProvider : DataProvider
       int counter = 0;
       foreach(object item in this.Collection)
       {
-        // Items are compared by reference, not with Equals, so equal boxed values do not match.
-        if(item == itemBinding.Value) { return counter + resultIndexOffset; }
+        // Items are compared with Equals, so equal boxed values match.
+        if(object.Equals(item, itemBinding.Value)) { return counter + resultIndexOffset; }
         counter++;
       }
 
@@ -105,6 +105,13 @@ public class IndexOfProvider : DataProvider
   {
     this.AddBinding(this.collectionBinding);
     this.AddBinding(this.itemBinding);
+  }
+
+  protected override void OnDisable()
+  {
+    base.OnDisable();
+    // Stops listening to the collection; OnEnable reads it again.
+    this.Collection = null;
   }
 
   protected override void UpdateValue()

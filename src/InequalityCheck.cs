@@ -24,8 +24,8 @@ public class InequalityCheck : DataProvider
     get
     {
         Debug.Log("Run inequality");
-        // Throws if the first value is null; the values are compared with Equals.
-        bool rval = !this.First.Value.Equals(this.Second.Value);
+        // The values are compared with Equals; two null values are equal.
+        bool rval = !object.Equals(this.First.Value, this.Second.Value);
         Debug.Log("Compare values ineq: " + rval);
         return rval;
     }

@@ -94,6 +94,13 @@ public class IsEmptyCheck : DataProvider
     this.AddBinding(this.collectionBinding);
   }
 
+  protected override void OnDisable()
+  {
+    base.OnDisable();
+    // Stops listening to the collection; OnEnable reads it again.
+    this.Collection = null;
+  }
+
   protected override void UpdateValue()
   {
     this.OnValueChanged(this.Value);

@@ -13,10 +13,10 @@ public class PostHarvestGraphSetter : MonoBehaviour
     [SerializeField] private Color naturalEnemiesColor;
     [SerializeField] private Color environmentColor;
 
-    private UIGraph.SeriesValues moneySeries;
-    private UIGraph.SeriesValues yieldSeries;
-    private UIGraph.SeriesValues naturalEnemiesSeries;
-    private UIGraph.SeriesValues environmentSeries;
+    private UIGraph.SeriesValues moneySeries = new UIGraph.SeriesValues();
+    private UIGraph.SeriesValues yieldSeries = new UIGraph.SeriesValues();
+    private UIGraph.SeriesValues naturalEnemiesSeries = new UIGraph.SeriesValues();
+    private UIGraph.SeriesValues environmentSeries = new UIGraph.SeriesValues();
 
     void OnEnable()
     {

@@ -31,6 +31,12 @@ public class TutorialStepCheck : DataProvider {
         base.Start();
     }
 
+    private void OnDestroy() {
+        if (GameStateMachine.Instance != null) {
+            GameStateMachine.Instance.Tutorial.StateChanged -= Tutorial_StateChanged;
+        }
+    }
+
     private void Tutorial_StateChanged(TutorialContext sender) {
         UpdateValue();
     }

@@ -6,7 +6,8 @@ public class UIScrollViewItemSelector : MonoBehaviour
     private ISelectableContext currentSelection;
 
     /// <summary>
-    /// Keeps at most one selected context; passing null clears the selection.
+    /// Keeps at most one selected context; passing null, or a context that cannot be selected,
+    /// clears the selection.
     /// </summary>
     public void OnItemSelected(Context context)
     {
@@ -20,15 +21,13 @@ public class UIScrollViewItemSelector : MonoBehaviour
         }
 
         // We are deselecting everything
-        if (context == null)
+        if (potentialSelection == null)
         {
             this.currentSelection = null;
             return;
         }
 
         this.currentSelection = potentialSelection;
-        // A non-null context that is not selectable leaves currentSelection null, so this line
-        // throws.
         this.currentSelection.Selected = true;
     }
 }

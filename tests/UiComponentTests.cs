@@ -48,6 +48,20 @@ public class UiComponentTests
 		public bool Open { get { return openProperty.Value; } set { openProperty.Value = value; } }
 	}
 
+	class Pair : Context
+	{
+		readonly Property<object> firstProperty = new Property<object>();
+		readonly Property<object> secondProperty = new Property<object>();
+
+		public object First { get { return firstProperty.Value; } set { firstProperty.Value = value; } }
+		public object Second { get { return secondProperty.Value; } set { secondProperty.Value = value; } }
+	}
+
+	class Pick : Context, ISelectableContext
+	{
+		public bool Selected { get; set; }
+	}
+
 	static GameObject Scene(object context)
 	{
 		Frames.Reset();
@@ -148,6 +162,78 @@ public class UiComponentTests
 		var late = new Crop(true, 1);
 		field.Crops = new Collection<Crop> { new Crop(false, 1), late };
 		Assert.Equal(new object[] { late }, kept);
+	}
+
+	[Fact]
+	public void EqualityChecksCompareValuesOfMixedTypes()
+	{
+		var pair = new Pair();
+		GameObject root = Scene(pair);
+		GameObject target = Child(root, "Target");
+		InequalityCheck differ = Add<InequalityCheck>(root, c => { c.First = Bind("First"); c.Second = Bind("Second"); });
+		Assert.False((bool)differ.Value);
+		Add<ActiveIfCheck>(root, c =>
+		{
+			c.Target = target;
+			c.Conditions = new[] { new ActiveIfCheck.ActiveIfCondition { First = Bind("First"), Second = Bind("Second") } };
+		});
+		foreach (var (first, second, match) in new (object, object, bool)[] { (1, "1", true), (1, null, false), (1, "one", false),
+			(1, "99999999999", false), (SurvivalMethods.Clothing, "Clothing", true), (SurvivalMethods.Clothing, "Nothing", false),
+			(SurvivalMethods.Clothing, "99999999999", false) })
+		{
+			pair.Second = second;
+			pair.First = first;
+			Assert.Equal(match, target.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void ItemSelectorDropsTheSelectionForAnItemThatCannotBeSelected()
+	{
+		Frames.Reset();
+		var selector = new GameObject("Selector").AddComponent<UIScrollViewItemSelector>();
+		var first = new Pick();
+		var second = new Pick();
+		selector.OnItemSelected(first);
+		selector.OnItemSelected(new Crop(true, 1));
+		Assert.False(first.Selected);
+		selector.OnItemSelected(second);
+		Assert.True(second.Selected);
+	}
+
+	[Fact]
+	public void TutorialStepCheckStopsListeningWhenDestroyed()
+	{
+		TestScene.Load();
+		TutorialContext tutorial = GameStateMachine.Instance.Tutorial;
+		FieldInfo handlers = typeof(TutorialContext).GetField("StateChanged", BindingFlags.Instance | BindingFlags.NonPublic);
+		Func<int> listening = () => ((Delegate)handlers.GetValue(tutorial))?.GetInvocationList().Length ?? 0;
+		int before = listening();
+		var check = new GameObject("Check").AddComponent<TutorialStepCheck>();
+		TestScene.Run(1);
+		Assert.Equal(before + 1, listening());
+		UnityEngine.Object.Destroy(check.gameObject);
+		TestScene.Run(1);
+		Assert.Equal(before, listening());
+	}
+
+	[Fact]
+	public void FloatLerpProviderShowsTheTargetWhenItEnds()
+	{
+		var crop = new Crop(false, 0);
+		GameObject root = Scene(crop);
+		FloatLerpProvider lerp = Add<FloatLerpProvider>(root, p =>
+		{
+			p.LerpCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.2f, 1));
+			p.TargetBinding = Bind("Yield");
+		});
+		TextMeshProUGUI shown = Text(root, Bind(lerp));
+		string atEnd = null;
+		lerp.EndChange.AddListener(() => atEnd = shown.text);
+		TestScene.Run(2);
+		crop.Yield = 10;
+		TestScene.Run(30);
+		Assert.Equal("10", atEnd);
 	}
 
 	[Fact]
