@@ -80,7 +80,7 @@ public class CSVParser
 		// The closing newline ends the last row like any other, also when its last cell is quoted.
 		string	lines = sr.ReadToEnd() + "\n";
 
-		int								lineIndex = -1;
+		int								charIndex = -1;
 		
 		System.Text.StringBuilder		cellBuilder = new System.Text.StringBuilder();
 		
@@ -95,18 +95,18 @@ public class CSVParser
 		
 		while (true)
 		{
-			++lineIndex;
+			++charIndex;
 
-			if (lineIndex == lines.Length - 1)
+			if (charIndex == lines.Length - 1)
 			{
-				cellBuilder.Append(lines[lineIndex]);
+				cellBuilder.Append(lines[charIndex]);
 			}
-			else if (lineIndex == lines.Length)
+			else if (charIndex == lines.Length)
 			{
 				break;
 			}
 
-			char	c = lines[lineIndex];
+			char	c = lines[charIndex];
 			
 			if (insideComment)
 			{
@@ -125,7 +125,7 @@ public class CSVParser
 			{
 				insideQuotes = !insideQuotes;
 			}
-			else if ((c == sepChar || c == '\n' || lineIndex == lines.Length - 1) && !insideQuotes)
+			else if ((c == sepChar || c == '\n' || charIndex == lines.Length - 1) && !insideQuotes)
 			{
 				// Trim also removes the '\r' of CRLF line endings.
 				// Cells past the header's columns are dropped.
@@ -140,7 +140,7 @@ public class CSVParser
 				cellBuilder.Length = 0;
 				++columnIndex;
 				
-				if (c == '\n' || lineIndex == lines.Length - 1)
+				if (c == '\n' || charIndex == lines.Length - 1)
 				{
 					// A row with fewer cells than the header, or with every cell empty, is dropped
 					// silently.
