@@ -196,10 +196,10 @@ namespace DalnoNor.Framework.Localization
 				}
 			}
 
-			foreach (string key2 in languages.Keys)
+			foreach (string key in languages.Keys)
 			{
-				LocalizationLanguage	newLan = languages[key2];
-				LocalizationLanguage	oldLan = data.languageLookup[key2];
+				LocalizationLanguage	newLan = languages[key];
+				LocalizationLanguage	oldLan = data.languageLookup[key];
 
 				if (!LocalizationLanguage.CompareValues(newLan, oldLan))
 				{
