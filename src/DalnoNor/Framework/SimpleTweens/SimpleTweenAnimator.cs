@@ -281,14 +281,14 @@ namespace DalnoNor.Framework.SimpleTweens
 
         }
 
-        void UpdateObjectsToElapseTime(float deltaTime)
+        void UpdateObjectsToElapseTime(float time)
         {
             for (int i = 0; i < currentAnimations.Animations.Count; i++)
             {
                 SimpleTweenAnimation anim = currentAnimations.Animations[i];
 
                 float delta;
-                SimpleTweenData data = anim.AnimationTack.GetTweenAtTime(deltaTime,out delta);
+                SimpleTweenData data = anim.AnimationTack.GetTweenAtTime(time,out delta);
 
 
                 if (animationObjectBinding[i] != null)
