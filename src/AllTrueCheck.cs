@@ -96,8 +96,8 @@ public class AllTrueCheck : DataProvider
       // ItemPropertyPath holds a bool, or the cast throws.
       foreach(Context item in this.Collection)
       {
-        bool tileTerraform = (bool)item.GetValue(ItemPropertyPath);
-        if(tileTerraform == false)
+        bool itemValue = (bool)item.GetValue(ItemPropertyPath);
+        if(itemValue == false)
         {
           return false;
         }
