@@ -82,7 +82,6 @@ public class UINotificationFeed : GameObjectItemsSetter<LayoutGroup>
     protected override GameObject InstantiateItem(Transform parent, object itemContext)
     {
         var instance = this.GetFreeObject();
-        NotificationMessageContext context = itemContext as NotificationMessageContext;
 
         Transform itemTransform = instance.transform;
         // Items sit straight under the layout group rather than under the parent passed in, so
