@@ -93,8 +93,8 @@ public class UIGraph : Graphic {
         float height = rectTransform.rect.height;
 
         List<Vector2> rectPoints = new List<Vector2>();
-        for (var index = 0; index < series.Values.Count; index++) {
-            var val = series.Values[index];
+        for (var i = 0; i < series.Values.Count; i++) {
+            var val = series.Values[i];
             // Scales values to pixels without subtracting MinX or MinY, measured from corner1.
             // Example: width 200 and RangeX 5 put x = 3 at 120 px.
             rectPoints.Add(new Vector2(val.x * (width / RangeX), val.y * (height / RangeY)));
@@ -171,29 +171,29 @@ public class UIGraph : Graphic {
             diff = p2 - p1;
             normal = new Vector2(diff.y, -diff.x).normalized;
 
-            Color myLine = lineColor;
+            Color segmentColor = lineColor;
             // Ends fade when EnableAlpha is on. Example: AlphaPoints 5 and AlphaTaper 0.5 give
             // segment 2 an alpha factor of 2/5 × 0.5 = 0.2; middle segments keep full alpha.
             if (i <= AlphaPoints) {
                 if (EnableAlpha) {
-                    myLine.a *= Mathf.Min(1, ((float)i / (float)AlphaPoints)) * AlphaTaper;
+                    segmentColor.a *= Mathf.Min(1, ((float)i / (float)AlphaPoints)) * AlphaTaper;
                 }
             } else if (i >= (count - AlphaPoints)) {
                 int step = (i - (count - AlphaPoints) + 1);
                 if (EnableAlpha) {
-                    myLine.a *= Mathf.Max(0, 1 - ((float)step / (float)AlphaPoints)) * AlphaTaper;
+                    segmentColor.a *= Mathf.Max(0, 1 - ((float)step / (float)AlphaPoints)) * AlphaTaper;
                 }
             }
 
             // Each segment adds only its start pair; its two triangles reach forward to the next
             // pair.
             vertex.position = p1 - normal * LineWidth;
-            vertex.color = myLine;
+            vertex.color = segmentColor;
             vertex.uv0 = Vector2.zero;
             verts.Add(vertex);
 
             vertex.position = p1 + normal * LineWidth;
-            vertex.color = myLine;
+            vertex.color = segmentColor;
             vertex.uv0 = Vector2.up;
             verts.Add(vertex);
 
