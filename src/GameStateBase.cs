@@ -20,7 +20,7 @@ public class GameStateBase : FSMState<GameStateMachine>
 	{
 		get
 		{
-			return context as GameStateMachine;
+			return context;
 		}
 	}
 }
