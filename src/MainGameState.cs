@@ -42,7 +42,7 @@ public class MainGameState : GameStateBase
 
         // Growth stage 5 is the stage that gets the harvest reveal; TileClicked also opens
         // monitoring only below stage 5.
-        if (WorldsManager.Instance.CurrentWorld.Simulation.Crop.GrowthStage == 5)
+        if (WorldsManager.Instance.CurrentWorld.Simulation.Crop.GrowthStage == (int)CropFarm.Stages.Grown)
         {
             WorldsManager.Instance.CurrentWorld.Simulation.Crop.HarvestReveal();
         }
@@ -71,7 +71,7 @@ public class MainGameState : GameStateBase
         // Do nothing if crop is currently harvested
         if (GameStateMachine.Instance.CurrentCrop != null)
         {
-            if (GameStateMachine.Instance.CurrentCrop.GrowthStage < 5)
+            if (GameStateMachine.Instance.CurrentCrop.GrowthStage < (int)CropFarm.Stages.Grown)
             {
                 GameStateMachine.Instance.TransitionTo("MonitorState");
             }
