@@ -31,14 +31,14 @@ public class PostHarvestStateContext : Context
             var winRegion = GameManager.Instance.GetRegionById(GameManager.Instance.CurrentLevelSession.LevelId);
             // True only when the region was not complete before this win, so first-time wins alone
             // can report a newly unlocked level.
-            var wasComplete = !winRegion.IsComplete;
+            var isFirstWin = !winRegion.IsComplete;
             winRegion.IsComplete = true;
             winRegion.Level.UpdateState();
 
             var dependentUnlocked = false;
             // A dependent level counts as unlocked only when this first win completes the whole
             // level.
-            if (wasComplete && winRegion.Level.IsComplete)
+            if (isFirstWin && winRegion.Level.IsComplete)
             {
                 // check if we unlocked a new level
                 foreach (LevelInfoContext level in GameManager.Instance.Levels)
@@ -56,7 +56,7 @@ public class PostHarvestStateContext : Context
 
             WorldsManager.Instance.DestroyAllWords();
 
-            if (winRegion.Level.IsComplete && wasComplete != false)
+            if (winRegion.Level.IsComplete && isFirstWin != false)
             {
                 // The passed dialog is not shown on this path, so the region's achievement is unlocked here as it does.
                 if (winRegion.RegionInfo.Achievement != null)
@@ -72,7 +72,7 @@ public class PostHarvestStateContext : Context
             {
                 GameStateMachine.Instance.TransitionTo("RegionSelectState");
                 GameStateMachine.Instance.RegionSelectState.ShowWinDialog(GameStateMachine.Instance.CurrentRegion,
-                    wasComplete);
+                    isFirstWin);
             }
         }
         else
