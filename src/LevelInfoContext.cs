@@ -224,18 +224,18 @@ public class LevelInfoContext : Context {
             // Free-play levels are skipped so this level never counts its own crops; its count is
             // the sum of crops from completed regions in every other level, e.g. completed regions
             // worth 2 and 4 give 6.
-            foreach (LevelInfoContext levelInfo in GameManager.Instance.Levels)
+            foreach (LevelInfoContext level in GameManager.Instance.Levels)
             {
-                if(levelInfo.levelInfo.IsFreePlay == true)
+                if(level.levelInfo.IsFreePlay == true)
                 {
                     continue;
                 }
 
-                foreach (RegionInfoContext regionInfo in levelInfo.regions)
+                foreach (RegionInfoContext region in level.regions)
                 {
-                    if(regionInfo.IsComplete)
+                    if(region.IsComplete)
                     {
-                        numFreePlayCropsUnlocked += regionInfo.RegionInfo.UnlockableCropTypes.Length;
+                        numFreePlayCropsUnlocked += region.RegionInfo.UnlockableCropTypes.Length;
                     }
                 }
             }
