@@ -170,7 +170,7 @@ public class WorldMap : MonoBehaviour
 	    WorldTileMapGOs = new GameObject[MapWidth, MapHeight];
 
 		// Integer division puts the crop tile in the middle cell, (1,1) for a 3x3 map.
-		Vector2i craptileLoc = new Vector2i(MapWidth / 2, MapHeight / 2);
+		Vector2i cropTileLoc = new Vector2i(MapWidth / 2, MapHeight / 2);
 
 	    // Each tile in the set is used once before any repeat. After that, picks come from the
 	    // full list with repeats. Tiles must not be empty if any non-crop cell exists.
@@ -186,7 +186,7 @@ public class WorldMap : MonoBehaviour
 			{
 			    GameObject tilePrefab;
 
-			    if (x == craptileLoc.x && y == craptileLoc.y)
+			    if (x == cropTileLoc.x && y == cropTileLoc.y)
 			    {
 			        tilePrefab = RegionInfo.TileSet.CropTile;
 			    }

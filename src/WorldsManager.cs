@@ -45,9 +45,9 @@ public class WorldsManager : Context
 
         worldPrefab = Resources.Load<GameObject>("World");
 
-        GameObject rootCharRenderer = GameObject.Find("Root");
+        GameObject root = GameObject.Find("Root");
         worldsRoot = new GameObject("Worlds");
-        worldsRoot.transform.SetParent(rootCharRenderer.transform);
+        worldsRoot.transform.SetParent(root.transform);
         worldsRoot.transform.position = Vector3.zero;
     }
 
