@@ -60,6 +60,6 @@ public class FarmSelectStateContext : Context
     {
         GameStateMachine.Instance.Tutorial.QuitTutorial();
         GameStateMachine.Instance.TransitionTo("RegionSelectState");
-        WorldsManager.Instance.DestroyAllWords();
+        WorldsManager.Instance.DestroyAllWorlds();
     }
 }

@@ -132,7 +132,7 @@ public class GameManager : MonoBehaviour
 		}
 
 		// remove any left over worlds from last time.
-		WorldsManager.Instance.DestroyAllWords();
+		WorldsManager.Instance.DestroyAllWorlds();
 
 		// random weather
 		region.PopulateWeather();

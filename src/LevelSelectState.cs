@@ -25,7 +25,7 @@ public class LevelSelectState : GameStateBase
         GameManager.Instance.BackgroundFarm.TweenIn();
         GameSoundsData.Instance.MenusMusic.PlayAsMusic();
 
-        WorldsManager.Instance.DestroyAllWords();
+        WorldsManager.Instance.DestroyAllWorlds();
 
         // Runs before the dialog check so the dialog sees level state that already includes the
         // just-completed level.

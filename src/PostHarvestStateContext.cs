@@ -54,7 +54,7 @@ public class PostHarvestStateContext : Context
             GameManager.Instance.CurrentLevelSession.Passed = true;
             GameManager.Instance.LocalSave.AddGameSession(GameManager.Instance.CurrentLevelSession);
 
-            WorldsManager.Instance.DestroyAllWords();
+            WorldsManager.Instance.DestroyAllWorlds();
 
             if (winRegion.Level.IsComplete && wasComplete != false)
             {

@@ -54,7 +54,7 @@ public class RegionFailedDialog : Context
     /// </summary>
     public void QuitToState(string state)
     {
-        WorldsManager.Instance.DestroyAllWords();
+        WorldsManager.Instance.DestroyAllWorlds();
         Close();
         GameStateMachine.Instance.TransitionTo(state);
     }

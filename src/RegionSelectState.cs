@@ -29,7 +29,7 @@ public class RegionSelectState : GameStateBase
 		GameSoundsData.Instance.MenusMusic.PlayAsMusic();
 
 		// Clear all words
-		WorldsManager.Instance.DestroyAllWords();
+		WorldsManager.Instance.DestroyAllWorlds();
 
 		if (bindingContext.bShowWinDialog)
 		{

@@ -287,7 +287,7 @@ public class WorldsManager : Context
             SwitchWorld(0);
     }
 
-    public void DestroyAllWords()
+    public void DestroyAllWorlds()
     {
         // Cleared before the deferred destroys, so each world's OnDestroy removal finds nothing.
         Farms.Clear();
