@@ -30,7 +30,7 @@ public class BackgroundGradient : MonoBehaviour
         Instance = this;
         // The material is copied so colour changes never touch the shared asset. OnDestroy frees
         // the copy.
-        material = (Material)Instantiate(GradientMaterial);
+        material = Instantiate(GradientMaterial);
         var mr = GetComponent<MeshRenderer>();
         mr.material = material;
     }
@@ -49,10 +49,10 @@ public class BackgroundGradient : MonoBehaviour
     void Update()
     {
         // Scale plane to fit camera's view
-        float g = Cam.farClipPlane;
+        float far = Cam.farClipPlane;
         // Frustum size at the far plane. Example: far 1000, FOV 60, aspect 16/9 gives h ≈ 1154.7,
         // w ≈ 2052.8; PlaneSize 10 with padding 1.1 gives scale ≈ (225.8, 1.1, 127.0).
-        float h = 2.0f * g * Mathf.Tan(Cam.fieldOfView * .5f * Mathf.Deg2Rad);
+        float h = 2.0f * far * Mathf.Tan(Cam.fieldOfView * .5f * Mathf.Deg2Rad);
         float w = h * Cam.aspect;
         transform.localScale = new Vector3(w / PlaneSize, 1.0f, h / PlaneSize) * PaddingScale;
         
