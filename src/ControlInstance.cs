@@ -53,7 +53,7 @@ public class ControlInstance : Slash.Unity.DataBind.Core.Data.Context
 	{
 		// Growth stage 5 makes every effectiveness read zero, so damage and spread reductions also
 		// drop to zero at that stage.
-		if (Crop.GrowthStage == 5)
+		if (Crop.GrowthStage == (int)CropFarm.Stages.Grown)
 			return 0;
 
 		return Info.GetEffectiveness(startTurn, ElapsedTurns);
@@ -63,7 +63,7 @@ public class ControlInstance : Slash.Unity.DataBind.Core.Data.Context
 	/// </summary>
 	public float GetNextEffectiveness()
 	{
-		if (Crop.GrowthStage == 5)
+		if (Crop.GrowthStage == (int)CropFarm.Stages.Grown)
 			return 0;
 
 		return Info.GetEffectiveness(startTurn, ElapsedTurns);
@@ -165,7 +165,7 @@ public class ControlInstance : Slash.Unity.DataBind.Core.Data.Context
 	/// </summary>
 	public void CheckEffectiveness()
 	{
-		if (Crop.GrowthStage == 5)
+		if (Crop.GrowthStage == (int)CropFarm.Stages.Grown)
 			return;
 
 		for (int i = 0; i < Crop.CropIssues.Count; i++)

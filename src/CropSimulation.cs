@@ -668,7 +668,7 @@ public class CropSimulation : MonoBehaviour
     {
         // Stages 5 and above skip growth, damage and spread; tiles stay unmonitored from the
         // previous stage.
-        if (crop.GrowthStage >= 5)
+        if (crop.GrowthStage >= (int)CropFarm.Stages.Grown)
         {
             yield break;
         }
@@ -692,7 +692,7 @@ public class CropSimulation : MonoBehaviour
 
     public static void TickGrowthOnTilesImmediate(CropGrid crop)
     {
-        if (crop.GrowthStage >= 5)
+        if (crop.GrowthStage >= (int)CropFarm.Stages.Grown)
         {
             return;
         }
@@ -713,7 +713,7 @@ public class CropSimulation : MonoBehaviour
 
     public static void TakeDamageFromIssues(CropGrid crop)
     {
-        if (crop.GrowthStage >= 5)
+        if (crop.GrowthStage >= (int)CropFarm.Stages.Grown)
         {
             return;
         }
@@ -733,7 +733,7 @@ public class CropSimulation : MonoBehaviour
 
     public static void TickSpreadOnTiles(CropGrid crop)
     {
-        if (crop.GrowthStage >= 5)
+        if (crop.GrowthStage >= (int)CropFarm.Stages.Grown)
         {
             return;
         }
@@ -863,7 +863,7 @@ public class CropSimulation : MonoBehaviour
     {
         List<KeyValuePair<float, CropTile>> tiles = new List<KeyValuePair<float, CropTile>>();
 
-        if (Crop.GrowthStage == 5)
+        if (Crop.GrowthStage == (int)CropFarm.Stages.Grown)
         {
             yield break;
         }

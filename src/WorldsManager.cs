@@ -334,7 +334,7 @@ public class WorldsManager : Context
         // the first world at growth stage 5 and every farm harvested or complete. Worlds must not
         // be empty.
         bool turnComplete = true;
-        bool cycleComplete = Worlds[0].Crop.GrowthStage == 5;
+        bool cycleComplete = Worlds[0].Crop.GrowthStage == (int)CropFarm.Stages.Grown;
 
         foreach (var world in Worlds)
         {
