@@ -1057,7 +1057,7 @@ public class CropGrid : Context
     {
         // Turns the 0..1 average into a whole-number percent; e.g. 0.734 becomes 73 after
         // truncation.
-        this.Yield = (int) (CalculateVisibleYield() * StartingMoney);
+        this.Yield = (int) (CalculateVisibleYield() * 100f);
     }
 
     public void UpdateTurnCost()
@@ -1361,7 +1361,7 @@ public class CropGrid : Context
             {
                 if (Controls[i].Info.HarvestReduction > 0)
                 {
-                    string percentText = ((int) (Controls[i].Info.HarvestReduction * StartingMoney)).ToString();
+                    string percentText = ((int) (Controls[i].Info.HarvestReduction * 100f)).ToString();
 
                     GameStateMachine.Instance.GenericDialogState.Clear().SetContent(
                         LocalizationManager.Get().GetFormatted(Controls[i].Info.HarvestReductionLoc, percentText),
@@ -1396,7 +1396,7 @@ public class CropGrid : Context
         // Writes the final money into the last stage entry, as percent of the region target: 150
         // of a 300 target gives 50. This needs BeginNewStage to have run at least once this cycle,
         // or the index is -1.
-        GrowthStagesData[(GrowthStagesData.Count - 1)].Money = (Money / Sim.Region.TargetMoney) * StartingMoney;
+        GrowthStagesData[(GrowthStagesData.Count - 1)].Money = (Money / Sim.Region.TargetMoney) * 100f;
         IsHarvested = true;
         // EndCycle must come after IsHarvested and the money update, because it records scores and
         // history for the cycle that just finished.
@@ -1463,10 +1463,10 @@ public class CropGrid : Context
         // Scores are stored as whole percents; e.g. a 0.756 control ratio is stored as 75.
         CurrentCycleState.Environment = (int) this.Environment;
         CurrentCycleState.Yield =
-            (int)(CalculateVisibleYield() * StartingMoney);
-        CurrentCycleState.ControlScore = (int) (GetControlScorePercentage() * StartingMoney);
-        CurrentCycleState.MonitoringScore = (int) (GetMonitoredProblemPercentage() * StartingMoney);
-        CurrentCycleState.PreventionScore = (int) (GetPreventionScorePercentage() * StartingMoney);
+            (int)(CalculateVisibleYield() * 100f);
+        CurrentCycleState.ControlScore = (int) (GetControlScorePercentage() * 100f);
+        CurrentCycleState.MonitoringScore = (int) (GetMonitoredProblemPercentage() * 100f);
+        CurrentCycleState.PreventionScore = (int) (GetPreventionScorePercentage() * 100f);
 
         // The cycle number goes up last, so the next BeginCycle gets a new number.
         CropCycle += 1;
@@ -1477,9 +1477,9 @@ public class CropGrid : Context
         Log("Begin stage");
         this.currentStageData = new PostHarvestGrowthStage();
         this.currentStageData.Stage = GrowthStage;
-        this.currentStageData.Money = (Money / Sim.Region.TargetMoney) * StartingMoney;
+        this.currentStageData.Money = (Money / Sim.Region.TargetMoney) * 100f;
         this.currentStageData.NaturalEnemies = PestPreditors;
-        this.currentStageData.Yield = CalculateRealYield() * StartingMoney;
+        this.currentStageData.Yield = CalculateRealYield() * 100f;
         this.currentStageData.Environment = Environment;
         // Control efficacy starts each stage at a fixed 50.
         currentStageData.ControlEfficacy = 50f;
