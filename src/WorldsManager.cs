@@ -45,9 +45,9 @@ public class WorldsManager : Context
 
         worldPrefab = Resources.Load<GameObject>("World");
 
-        GameObject rootCharRenderer = GameObject.Find("Root");
+        GameObject root = GameObject.Find("Root");
         worldsRoot = new GameObject("Worlds");
-        worldsRoot.transform.SetParent(rootCharRenderer.transform);
+        worldsRoot.transform.SetParent(root.transform);
         worldsRoot.transform.position = Vector3.zero;
     }
 
@@ -287,7 +287,7 @@ public class WorldsManager : Context
             SwitchWorld(0);
     }
 
-    public void DestroyAllWords()
+    public void DestroyAllWorlds()
     {
         // Cleared before the deferred destroys, so each world's OnDestroy removal finds nothing.
         Farms.Clear();
@@ -334,7 +334,7 @@ public class WorldsManager : Context
         // the first world at growth stage 5 and every farm harvested or complete. Worlds must not
         // be empty.
         bool turnComplete = true;
-        bool cycleComplete = Worlds[0].Crop.GrowthStage == 5;
+        bool cycleComplete = Worlds[0].Crop.GrowthStage == (int)CropFarm.Stages.Grown;
 
         foreach (var world in Worlds)
         {
